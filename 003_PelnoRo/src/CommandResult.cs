@@ -1,0 +1,18 @@
+using System.Windows;
+using BBLogLibraryCore;
+using BBUtils;
+using System.Windows.Controls;
+
+namespace PelnoRo
+{
+  /// <summary>
+  /// Success is 0, so an unassigned default value reads as Success.
+  /// </summary>
+  public enum CommandResult
+  {
+    Success,
+    Cancelled,
+    Failed,
+    NotEnoughSpace
+  }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using BBLogLibraryCore;
+using BBUtils;
+
+namespace PelnoRo
+{
+  /// <summary>
+  /// Implicit values 0 to 3; Show is the default value.
+  /// </summary>
+  public enum PlayFxDialogEventKind
+  {
+    Show,
+    Cancel,
+    Ok,
+    FormCustom
+  }
+}

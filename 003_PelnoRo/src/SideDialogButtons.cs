@@ -1,0 +1,16 @@
+using System.Windows;
+using BBLogLibraryCore;
+using BBUtils;
+
+namespace PelnoRo
+{
+  /// <summary>
+  /// Close is 0 and is the default button set.
+  /// </summary>
+  public enum SideDialogButtons
+  {
+    Close,
+    OkCancel,
+    OkCustom
+  }
+}

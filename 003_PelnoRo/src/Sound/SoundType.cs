@@ -1,0 +1,14 @@
+using System.Windows;
+using BBLogLibraryCore;
+using BBUtils;
+
+namespace PelnoRo.Sound
+{
+  /// <summary>
+  /// Has a single member, SoundBase, which is also the default value.
+  /// </summary>
+  public enum SoundType
+  {
+    SoundBase
+  }
+}

@@ -1,0 +1,15 @@
+using System.Windows;
+using BBCustomControls;
+using BBLogLibraryCore;
+using BBUtils;
+
+namespace PelnoRo
+{
+  /// <summary>
+  /// Has a single member, so its default value is Marker.
+  /// </summary>
+  public enum TimelinePopupKind
+  {
+    Marker,
+  }
+}

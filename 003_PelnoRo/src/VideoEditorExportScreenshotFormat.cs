@@ -1,0 +1,15 @@
+using BBLogLibraryCore;
+using BBUtils;
+using BBCustomControls;
+
+namespace PelnoRo
+{
+  /// <summary>
+  /// PNG is 0, so it is the default format.
+  /// </summary>
+  public enum VideoEditorExportScreenshotFormat
+  {
+    PNG,
+    JPG
+  }
+}

@@ -1,0 +1,19 @@
+using System.Windows;
+using BBLogLibraryCore;
+using BBUtils;
+
+namespace PelnoRo
+{
+  /// <summary>
+  /// Implicit values in declaration order; Opened is the default value.
+  /// </summary>
+  public enum VideoStateKind
+  {
+    Opened,
+    Closed,
+    BeforePlay,
+    Play,
+    Stop,
+    Complete
+  }
+}

@@ -1,0 +1,15 @@
+using System.Windows;
+using BBLogLibraryCore;
+using BBUtils;
+
+namespace PelnoRo.Visual
+{
+  /// <summary>
+  /// Implicit values: Clone is 0 and Remove is 1.
+  /// </summary>
+  public enum VOBaseControlActionKind
+  {
+    Clone,
+    Remove
+  }
+}

@@ -1,0 +1,51 @@
+using BBLogLibraryCore;
+using Newtonsoft.Json;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Newtonsoft.Json.Serialization;
+using System.Linq.Expressions;
+
+using static System.Net.Mime.MediaTypeNames;
+
+namespace PrideVex.Social
+{
+    public enum ImageSearchKind
+    {
+        Images = 0,
+        GIF = 1,
+    }
+
+    public class ImageSearchPagination
+    {
+        public long count { get; set; }
+        public long offset { get; set; }
+        public long total_count { get; set; }
+    }
+
+    /// <summary>
+    /// Not every source fills every field; AzureClient sets only previewUrl and url.
+    /// </summary>
+    public class ImageSearchData
+    {
+        public string preview { get; set; }
+        public string previewUrl { get; set; }
+        public string url { get; set; }
+        public string original { get; set; }
+        public string fixed_height { get; set; }
+        public string fixed_height_small { get; set; }
+        public string fixed_width { get; set; }
+        public string fixed_width_small { get; set; }
+        public string resized_previewUrl { get; set; }
+        public long id { get; set; }
+    }
+
+    /// <summary>
+    /// pagination.count is the number of entries in data, and total_count is the source's estimate
+    /// of all matches.
+    /// </summary>
+    public class ImageSearch
+    {
+        public ImageSearchPagination pagination { get; set; }
+        public ImageSearchData[] data { get; set; }
+    }
+}
