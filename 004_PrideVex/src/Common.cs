@@ -82,6 +82,8 @@ namespace PrideVex
         Start,
         End,
         Nearest,
+        Left = Start,
+        Right = End,
     }
 
     public enum VideoCaptureDeviceNotificationType
@@ -101,6 +103,10 @@ namespace PrideVex
         Unlisted,
         Public,
         Private,
+        None = Unassigned,
+        Everyone = EVERYONE,
+        Friends = ALL_FRIENDS,
+        OnlyMe = SELF,
     }
 
     public enum VideoSessionError
@@ -124,5 +130,9 @@ namespace PrideVex
         ConnectionProblem,
         NoStreams,
         TwoFARequired,
+        SetupFailed,
+        Ok = Success,
+        DirectFailed = ConnectionProblem,
+        NoDefaultStream = NoStreams,
     }
 }

@@ -1,4 +1,3 @@
-using PrideVex.Helpers;
 using BBLogLibraryCore;
 using Newtonsoft.Json;
 using System;

@@ -561,7 +561,7 @@ namespace PrideVex.Social
 		{
 			BBLog.Info(MethodInfo.GetCurrentMethod(), "Enter");
 
-			if (!BraviLix.NavigateWeb(data.url))
+			if (!BBUtils.NavigateWeb(data.url))
 			{
 				BBLog.Error(MethodInfo.GetCurrentMethod(), "Failed opening web browser, but we proceed");
 				return false;

@@ -8,8 +8,6 @@ using System.Net.Http.Headers;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using PrideVex.Models;
-using PrideVex.Models.V6;
 using Newtonsoft.Json.Linq;
 
 namespace PrideVex.Social

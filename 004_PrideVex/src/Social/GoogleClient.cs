@@ -1205,7 +1205,7 @@ namespace PrideVex.Social
             httpListener.Start();
 
             // Opens request in the browser.
-            if (!BraviLix.NavigateWeb(data.url))
+            if (!BBUtils.NavigateWeb(data.url))
             {
                 // Waiting continues anyway; any browser that reaches data.url and completes
                 // sign-in still lands on the listener.

@@ -2,7 +2,6 @@ using System.Security.Principal;
 using System.Web;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using PrideVex.Log;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 

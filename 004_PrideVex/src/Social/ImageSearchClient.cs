@@ -4,17 +4,13 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json.Serialization;
 using System.Linq.Expressions;
+using System.Threading;
+using System.Threading.Tasks;
 
 using static System.Net.Mime.MediaTypeNames;
 
 namespace PrideVex.Social
 {
-    public enum ImageSearchKind
-    {
-        Images = 0,
-        GIF = 1,
-    }
-
     public class ImageSearchPagination
     {
         public long count { get; set; }
@@ -37,6 +33,8 @@ namespace PrideVex.Social
         public string fixed_width_small { get; set; }
         public string resized_previewUrl { get; set; }
         public long id { get; set; }
+        public int previewWidth { get; set; }
+        public int previewHeight { get; set; }
     }
 
     /// <summary>
@@ -47,5 +45,16 @@ namespace PrideVex.Social
     {
         public ImageSearchPagination pagination { get; set; }
         public ImageSearchData[] data { get; set; }
+    }
+
+    /// <summary>
+    /// Base of the image search sources: both calls return one page of results, or null when the
+    /// request failed.
+    /// </summary>
+    public abstract class ImageSearchClient : RESTClient
+    {
+        public abstract Task<ImageSearch> Search(ImageSearchKind kind, string query, long count, long offset, CancellationToken? cancelToken = null);
+
+        public abstract Task<ImageSearch> Trending(ImageSearchKind kind, long count, long offset, CancellationToken? cancelToken = null);
     }
 }

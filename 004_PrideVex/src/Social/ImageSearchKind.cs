@@ -17,6 +17,8 @@ namespace PrideVex.Social
     public enum ImageSearchKind
     {
         Sticker,
-        GIF
+        GIF,
+        stickers = Sticker,
+        gifs = GIF,
     }
 }
