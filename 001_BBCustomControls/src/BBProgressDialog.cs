@@ -164,6 +164,29 @@ namespace BBCustomControls
         }
 
         /// <summary>
+        /// True once the window has closed; read by workers that close the dialog when they end.
+        /// </summary>
+        public bool IsClosed { get; private set; }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            IsClosed = true;
+            base.OnClosed(e);
+        }
+
+        /// <summary>
+        /// Fills the bar and closes the dialog; may be called from any thread.
+        /// </summary>
+        public void CompleteAndClose()
+        {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                Progress = Maximum;
+                Close();
+            }));
+        }
+
+        /// <summary>
         /// Has the side effect of cancelling the token whenever cancelling is allowed, even if the
         /// window then stays open.
         /// </summary>

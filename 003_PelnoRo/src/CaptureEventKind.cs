@@ -1,6 +1,5 @@
 using System.Windows;
 using BBLogLibraryCore;
-using BBUtils;
 
 namespace PelnoRo
 {
@@ -22,6 +21,15 @@ namespace PelnoRo
     ExportGIF,
     AddVideo,
     FullscreenSwitch,
-    JoinVideoTest
+    JoinVideoTest,
+    CaptureScreenshot,
+    FullscreenToggle = FullscreenSwitch,
+    MergeVideos = JoinVideoTest,
+    ToggleFavorite = StarSwitch,
+    Remove = Delete,
+    UploadFacebook = ShareFacebook,
+    UploadYouTube = ShareYoutube,
+    UploadTwitch = ShareTwitch,
+    EditStart = Edit
   }
 }

@@ -1,6 +1,5 @@
 using System.Windows;
 using BBLogLibraryCore;
-using BBUtils;
 using System.Windows.Controls;
 
 namespace PelnoRo
@@ -13,6 +12,13 @@ namespace PelnoRo
     Success,
     Cancelled,
     Failed,
-    NotEnoughSpace
+    NotEnoughSpace,
+    FailedProjectIsEmpty,
+    FailedCorruptProject,
+    crSuccess = Success,
+    Finished = Success,
+    OK = Success,
+    Failure = Failed,
+    Cancel = Cancelled
   }
 }

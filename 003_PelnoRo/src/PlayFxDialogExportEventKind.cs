@@ -1,6 +1,5 @@
 using System.Windows;
 using BBLogLibraryCore;
-using BBUtils;
 
 namespace PelnoRo
 {
@@ -9,6 +8,7 @@ namespace PelnoRo
   /// </summary>
   public enum PlayFxDialogExportEventKind
   {
-    SizeOptionSwitch
+    SizeOptionSwitch,
+    SelectionSwitch = SizeOptionSwitch
   }
 }

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using BBCustomControls;
 using BBLogLibraryCore;
-using BBUtils;
 
 namespace PelnoRo
 {

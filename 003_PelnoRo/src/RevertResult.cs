@@ -1,6 +1,5 @@
 using System.Windows;
 using BBLogLibraryCore;
-using BBUtils;
 
 namespace PelnoRo
 {

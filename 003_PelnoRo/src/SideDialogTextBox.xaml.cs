@@ -1,7 +1,6 @@
 using PelnoRo.Properties;
 using PelnoRo.Visual;
 using BBLogLibraryCore;
-using BBUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +33,7 @@ namespace PelnoRo
 
             InitializeComponent();
 
-            lblFixedOverlayNote.ToolTip = string.Format(Resources.Fix_this_object_in_place, Resources.Text.ToLower());
+            lblFixedOverlayNote.ToolTip = string.Format(Properties.Resources.Fix_this_object_in_place, Properties.Resources.Text.ToLower());
 
             BBLog.Info(MethodInfo.GetCurrentMethod(), "Exit");
         }

@@ -223,7 +223,7 @@ namespace PelnoRo
         /// Set video FPS and duration and fully redraws the timeline (set for all visual objects only)
         /// </summary>
         /// <param name="Duration"></param>
-        public void SetVideoProps(int FPS, double Duration, bool Reset)
+        public void SetVideoProps(int FPS, double Duration, bool Reset = true)
         {
             VideoFPS = FPS;
             VideoDuration = Duration;

@@ -1,7 +1,6 @@
 using System.Windows;
 using BBCustomControls;
 using BBLogLibraryCore;
-using BBUtils;
 
 namespace PelnoRo
 {

@@ -1,5 +1,4 @@
 using BBLogLibraryCore;
-using BBUtils;
 
 namespace PelnoRo
 {

@@ -1756,6 +1756,14 @@ namespace PelnoRo
         }
 
         /// <summary>
+        /// As above for the recording's own output file, whose name may be used again.
+        /// </summary>
+        static public string GetNewOutFilePath(string SavePath, string OutFilePath)
+        {
+            return GetNewOutFilePath(SavePath, OutFilePath, true);
+        }
+
+        /// <summary>
         /// Makes sure the output MP4 on disk matches the project, re-encoding when the file is
         /// missing, stale, or an earlier delete of it failed. Returns false and shows an error when
         /// encoding fails.

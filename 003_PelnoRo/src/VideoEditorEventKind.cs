@@ -1,5 +1,4 @@
 using BBLogLibraryCore;
-using BBUtils;
 
 namespace PelnoRo
 {
@@ -16,6 +15,12 @@ namespace PelnoRo
     OperationStart,
     OperationEnd,
     UpdateOutFilePath,
-    CrashStatInfo
+    CrashStatInfo,
+    AddNewRecordingInfo = NewClip,
+    NewRecordingAdded = UpdateRecording,
+    UpdatedOutFilePath = UpdateOutFilePath,
+    OpenVideoEditor = EditRecording,
+    ShareAnalyticsAction = StatAction,
+    BBGamesRecorderState = CrashStatInfo
   }
 }

@@ -1,5 +1,4 @@
 using BBLogLibraryCore;
-using BBUtils;
 using BBCustomControls;
 
 namespace PelnoRo
@@ -10,6 +9,7 @@ namespace PelnoRo
   public enum VideoEditorExportScreenshotFormat
   {
     PNG,
-    JPG
+    JPG,
+    JPEG = JPG
   }
 }

@@ -1,6 +1,5 @@
 using System.Windows;
 using BBLogLibraryCore;
-using BBUtils;
 
 namespace PelnoRo
 {
@@ -14,6 +13,7 @@ namespace PelnoRo
     BeforePlay,
     Play,
     Stop,
-    Complete
+    Complete,
+    VS_close = Closed
   }
 }

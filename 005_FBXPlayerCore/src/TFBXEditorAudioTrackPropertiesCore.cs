@@ -26,6 +26,11 @@ namespace FBXPlayerCore
             }
         }
 
+        unsafe public TFBXEditorAudioTrackPropertiesCore(TFBXMovieObject* pObject)
+            : base(pObject)
+        {
+        }
+
         unsafe private void DestructManagedResources()
         {
             BBLog.Info(System.Reflection.MethodInfo.GetCurrentMethod(), "Enter");
@@ -58,6 +63,10 @@ namespace FBXPlayerCore
                 // Same offset as the image source name; read as a zero-terminated UTF-16 string,
                 // so the buffer must contain a terminating zero char.
                 return new String((char*)((byte*)pObject + 10276));
+            }
+            set
+            {
+                SetString((char*)((byte*)pObject + 10276), value);
             }
         }
 

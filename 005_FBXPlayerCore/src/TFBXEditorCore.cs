@@ -1415,7 +1415,7 @@ namespace FBXPlayerCore
             }
             set
             {
-                TFBXEditorCore_GetSpeedFactor(pFBXEditorBase, value);
+                TFBXEditorCore_SetSpeedFactor(pFBXEditorBase, value);
             }
         }
 

@@ -27,6 +27,11 @@ namespace FBXPlayerCore
             }
         }
 
+        unsafe public TFBXEditorImagePropertiesCore(TFBXMovieObject* pObject)
+            : base(pObject)
+        {
+        }
+
         unsafe private void DestructManagedResources()
         {
             BBLog.Info(System.Reflection.MethodInfo.GetCurrentMethod(), "Enter");
@@ -49,6 +54,10 @@ namespace FBXPlayerCore
                 // terminator or the read runs past the field.
                 return new String((char*)((byte*)pObject + 10276));
             }
+            set
+            {
+                SetString((char*)((byte*)pObject + 10276), value);
+            }
         }
 
         unsafe public string FinalFileName
@@ -59,6 +68,10 @@ namespace FBXPlayerCore
                 // these bytes belong to this name and not to that flag.
                 return new String((char*)((byte*)pObject + 15396));
             }
+            set
+            {
+                SetString((char*)((byte*)pObject + 15396), value);
+            }
         }
 
         unsafe public string ContextDependantFileName
@@ -66,6 +79,10 @@ namespace FBXPlayerCore
             get
             {
                 return new String((char*)((byte*)pObject + 25656));
+            }
+            set
+            {
+                SetString((char*)((byte*)pObject + 25656), value);
             }
         }
 

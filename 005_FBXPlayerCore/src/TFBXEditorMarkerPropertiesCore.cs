@@ -26,6 +26,11 @@ namespace FBXPlayerCore
             }
         }
 
+        unsafe public TFBXEditorMarkerPropertiesCore(TFBXMovieObject* pObject)
+            : base(pObject)
+        {
+        }
+
         /// <summary>
         /// Disposing explicitly also runs the native cleanup, so both steps happen on that path.
         /// </summary>

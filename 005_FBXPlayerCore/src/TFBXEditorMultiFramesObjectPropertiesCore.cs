@@ -26,6 +26,11 @@ namespace FBXPlayerCore
             }
         }
 
+        unsafe public TFBXEditorMultiFramesObjectPropertiesCore(TFBXMovieObject* pObject)
+            : base(pObject)
+        {
+        }
+
         unsafe private void DestructManagedResources()
         {
             BBLog.Info(System.Reflection.MethodInfo.GetCurrentMethod(), "Enter");

@@ -24,6 +24,11 @@ namespace FBXPlayerCore
             }
         }
 
+        unsafe public TFBXEditorVisibleObjectPropertiesCore(TFBXMovieObject* pObject)
+            : base(pObject)
+        {
+        }
+
         unsafe private void DestructManagedResources()
         {
             BBLog.Info(System.Reflection.MethodInfo.GetCurrentMethod(), "Enter");

@@ -9,6 +9,15 @@ namespace FBXPlayerCore
 
 		private TFBXEditorCore pFBXEditorCore;
 
+		/// <summary>
+		/// Allocates the 72-byte native frame info that the editor fills.
+		/// </summary>
+		public unsafe TFBXVideoFrameInfo(TFBXEditorCore pFBXEditorCore)
+		{
+			this.pFBXEditorCore = pFBXEditorCore;
+			this.pFrameInfo = (TMP4VideoFrameInfo*)Module1.@new(72U);
+		}
+
 		private void ReleaseManaged()
 		{
 			object[] array = new object[0];

@@ -27,6 +27,24 @@ namespace FBXPlayerCore {
       BBLogLibraryCore.BBLog.Info(System.Reflection.MethodBase.GetCurrentMethod(), "Exit");
     }
 
+    /// <summary>
+    /// Wraps a record the engine keeps; the record is not copied.
+    /// </summary>
+    public unsafe TFBXEditorObjectPropertiesCore(TFBXMovieObject* pObject) {
+      this.pObject = pObject;
+    }
+
+    /// <summary>
+    /// Writes a NUL-terminated UTF-16 string into a 2560-character field of the record.
+    /// </summary>
+    protected static unsafe void SetString(char* pwcField, string value) {
+      int length = Math.Min(value.Length, 2559);
+      for (int i = 0; i < length; i++) {
+        pwcField[i] = value[i];
+      }
+      pwcField[length] = '\0';
+    }
+
 		private void DisposeCore() {
 			BBLogLibraryCore.BBLog.Info(System.Reflection.MethodBase.GetCurrentMethod(), "Enter");
       FreeObject();
@@ -58,6 +76,9 @@ namespace FBXPlayerCore {
 			get {
 				return new string(pObject->FCustomPropertiesFileName);
 			}			
+			set {
+				SetString(pObject->FCustomPropertiesFileName, value);
+			}
 		}
 
 		public unsafe Int64 UserData {

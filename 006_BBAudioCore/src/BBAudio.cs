@@ -50,7 +50,8 @@ namespace BBAudioCore {
 		Disabled,
 		NotPresent,
 		Unplugged,
-		DefaultChanged
+		DefaultChanged,
+		VolumeChanged
 	}
 
 	public class BBAudioNotifyEventArgs : EventArgs {
@@ -94,6 +95,67 @@ namespace BBAudioCore {
 		unsafe private TAudioNotificator* audioNotificator;
 		private GCHandle selfHandle;
 		private EventHandler<BBAudioNotifyEventArgs> notifyHandler;
+
+		/// <summary>
+		/// Creates the native notificator, which reports device changes through NotifyCallback with
+		/// the handle of this object.
+		/// </summary>
+		unsafe public BBAudio() {
+			BBLog.Info(MethodBase.GetCurrentMethod(), "Enter", new object[0]);
+			selfHandle = GCHandle.Alloc(this);
+			TAudioNotificator* value = (TAudioNotificator*)Module1.@new(16U);
+			Module1.TAudioNotificator_TAudioNotificator(value, BBAudioUtils.ObjectToPointer(selfHandle));
+			this.audioNotificator = value;
+			BBLog.Info(MethodBase.GetCurrentMethod(), "Exit", new object[0]);
+		}
+
+		/// <summary>
+		/// Lists the installed ASIO devices.
+		/// </summary>
+		unsafe public static List<BBAsioDevice> EnumerateAsioDevices() {
+			BBLog.Info(MethodBase.GetCurrentMethod(), "Enter", new object[0]);
+			List<BBAsioDevice> list = new List<BBAsioDevice>();
+			int count = (int)Module1.TAsio_EnumerateDevices();
+			if (count > 0) {
+				VISTA_AUDIO_ENDPOINT* devices = (VISTA_AUDIO_ENDPOINT*)Module1.malloc((uint)(count * 8200));
+				Module1.TAsio_GetDevices(devices, count);
+				for (int i = 0; i < count; i++) {
+					list.Add(new BBAsioDevice {
+						DeviceName = new string(devices[i].DeviceName),
+						SourceId = new string(devices[i].SourceId)
+					});
+				}
+				Module1.free((void*)devices);
+			}
+			BBLog.Info(MethodBase.GetCurrentMethod(), "Exit", new object[0]);
+			return list;
+		}
+
+		/// <summary>
+		/// Loads an ASIO device and lists its input channels; an empty channel list means the device
+		/// could not be loaded within the timeout.
+		/// </summary>
+		unsafe public static BBAsioDeviceEx GetAsioDeviceData(BBAsioDevice device, int timeout) {
+			BBLog.Info(MethodBase.GetCurrentMethod(), "Enter", new object[0]);
+			BBAsioDeviceEx deviceEx = new BBAsioDeviceEx {
+				SourceId = device.SourceId,
+				DeviceName = device.DeviceName,
+				Channels = new List<BBAsioChannel>()
+			};
+			char* name = stackalloc char[1024];
+			fixed (char* sourceId = device.SourceId) {
+				int count = Module1.TAsio_LoadDevice(sourceId, timeout);
+				for (uint i = 0; i < count; i++) {
+					Module1.TAsio_GetChannelName(sourceId, i, name, 1024);
+					deviceEx.Channels.Add(new BBAsioChannel {
+						Name = new string(name),
+						Index = i
+					});
+				}
+			}
+			BBLog.Info(MethodBase.GetCurrentMethod(), "Exit", new object[0]);
+			return deviceEx;
+		}
 
 		protected virtual void OnNotify(BBAudioNotifyEventArgs e) {
 			// The delegate is copied to a local so a concurrent unsubscribe cannot null it between
@@ -250,6 +312,9 @@ namespace BBAudioCore {
 	}
 
 	public enum BBAudioInfoType {
+		AIT_Mic = Capture,
+		AIT_Render = Render,
+		AIT_Mic_ASIO = ASIO,
 		Capture = 1,
 		Render,
 		ASIO

@@ -229,7 +229,7 @@ namespace SydaRia
               {
                 if (sendReportWindow != null)
                 {
-                  sendReportWindow.BringIntoView();
+                  sendReportWindow.BringToFront();
                 }
 
                 return;

@@ -1,6 +1,5 @@
 using BBCustomControls;
 using BBLogLibraryCore;
-using PelnoRo.Projects;
 using PelnoRo.Sound;
 using FBXPlayerCore;
 using System;

@@ -1,0 +1,36 @@
+using System.ComponentModel;
+
+namespace BBGamesRecorderCore
+{
+  /// <summary>
+  /// Eight encoders; the other names are aliases of them. dXVA264Encoder must stay above zero,
+  /// because the settings page stores it negated.
+  /// </summary>
+  public enum BBVideoEncoder
+  {
+    [Hardware(true), Description("NVIDIA")]
+    NVIDIA,
+    [Hardware(true), Description("AMD")]
+    AMD,
+    [Hardware(true), Description("Intel")]
+    Intel,
+    [Description("OpenH264")]
+    dXVA264Encoder,
+    [Description("Software")]
+    Software,
+    [Description("H264 Encoder MFT")]
+    H264EncoderMFT,
+    [Description("x264")]
+    x264Encoder,
+    [Description("FBv5")]
+    FBv5,
+    NVEnc = NVIDIA,
+    OpenH264 = dXVA264Encoder,
+    NV = Software,
+    MF = H264EncoderMFT,
+    VideoEncoder_MSMF = H264EncoderMFT,
+    x264vfw = x264Encoder,
+    FBEnc = FBv5,
+    VideolanX264 = FBv5
+  }
+}

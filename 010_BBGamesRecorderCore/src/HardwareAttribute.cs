@@ -1,0 +1,18 @@
+using System;
+
+namespace BBGamesRecorderCore
+{
+  /// <summary>
+  /// Marks a BBVideoEncoder member as a hardware encoder.
+  /// </summary>
+  [AttributeUsage(AttributeTargets.Field)]
+  public class HardwareAttribute : Attribute
+  {
+    public bool IsHarware { get; private set; }
+
+    public HardwareAttribute(bool isHardware)
+    {
+      IsHarware = isHardware;
+    }
+  }
+}
