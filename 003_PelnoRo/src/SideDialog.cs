@@ -113,6 +113,9 @@ namespace PelnoRo
             ContentGridLengthProperty = DependencyProperty.Register("ContentGridLength", typeof(GridLength), typeof(SideDialogBase), new PropertyMetadata(new GridLength(1, GridUnitType.Star)));
             SpaceBottomGridLengthProperty = DependencyProperty.Register("SpaceBottomGridLength", typeof(GridLength), typeof(SideDialogBase), new PropertyMetadata(new GridLength(0, GridUnitType.Star)));
 
+            // The template with the named parts is the style in Themes/Generic.xaml of this assembly.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(SideDialogBase), new FrameworkPropertyMetadata(typeof(SideDialogBase)));
+
             // Default Stretch lets the content fill the panel; changing alignment rewrites the
             // three row lengths below.
             VerticalContentAlignmentProperty.OverrideMetadata(typeof(SideDialogBase), new FrameworkPropertyMetadata(VerticalAlignment.Stretch, VerticalContentAlignmentChanged));
