@@ -4,10 +4,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using BBGamesRecorderCore;
 using BBGamesRecorderCore.WPFBugFixes;
-using BBUtils;
 using PelnoRo;
 using BBAudioCore;
-using Syncfusion.Windows.Controls;
 using System.Windows.Media.Animation;
 using Syncfusion.Windows.Shared;
 using System.Windows.Interop;
@@ -18,9 +16,6 @@ using System.Deployment.Application;
 using System.Windows.Media.Effects;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
-using CefSharp.Internals;
-using CefSharp;
-using CefSharp.Wpf;
 using Newtonsoft.Json;
 using System.Security.Principal;
 using System.Windows.Documents;
@@ -33,224 +28,11 @@ namespace IxdeRix
 {
     public partial class MainWindow : ChromelessWindow, IGUIInteraction, IFBXWebComm
     {
-        internal MenuItem trayStopRecording;
-        internal MenuItem trayShowFBX;
-        internal MenuItem trayViewCaptures;
-        internal MenuItem trayExit;
-
-        internal TabControl MainTabControl;
-        internal TabItem tabMainHome;
-        internal Grid gridWebView;
-        internal StackPanel brdLoading;
-        internal System.Windows.Controls.Image loaderMain;
-        internal StackPanel brdNoInternet;
-
-        internal TabItem tabMainSettings;
-        internal ListView lbTabSettings;
-        internal ListViewItem lbTabSettingsRecording;
-        internal ListViewItem lbTabSettingsVideo;
-        internal ListViewItem lbTabSettingsAudio;
-        internal ListViewItem lbTabSettingsStreaming;
-        internal ListViewItem lbTabSettingsWebcam;
-        internal ListViewItem lbTabSettingsHotkeys;
-        internal ListViewItem lbTabSettingsOverlay;
-        internal ListViewItem lbTabSettingsWebGames;
-        internal ListViewItem lbTabSettingsCapture;
-        internal ListViewItem lbTabSettingsMarkers;
-        internal ListViewItem lbTabSettingsCustomize;
-        internal ListViewItem lbTabSettingsTest;
-        internal TabControl SettingsTabControl;
-
-        internal TabItem tabSettingsRecording;
-        internal RadioButton btnGameMode;
-        internal RadioButton btnFullscreenMode;
-        internal TextBlock lblFullscreenDualGPUWarning;
-        internal Run runFullscreenDualGPUWarning;
-
-        internal TabItem tabSettingsVideo;
-        internal ComboBox cbxVideo;
-        internal StackPanel pnlNoX264;
-        internal TextBlock lblDownloadX264;
-        internal TextBlock lblDownloadX264Warning;
-        internal ComboBox cbxResolution;
-        internal ComboBox cbxFPS;
-        internal ComboBox cbxQuality;
-        internal TextBlock lblFrameRateMode;
-        internal ComboBox cbxFrameRateMode;
-        internal CheckBox cbFacebookGameroomHookAllowed;
-        internal CheckBox cbVideoDisableAsynchronousEvents;
-        internal CheckBox cbStretchVideo;
-        internal TextBlock lblGOPLength;
-        internal ComboBox cbGOPLength;
-        internal CheckBox cbNvEncSupportPsychoAQ;
-        internal CheckBox cbNvEncSupportLookAhead;
-        internal CheckBox cbUseSharedSurfaces;
-
-        internal TabItem tabSettingsAudio;
-        internal CheckBox cbSoundSrcMic;
-        internal ComboBox cbxSoundSrcMic;
-        internal BBCustomControls.BBSoundMeter smSoundSrcMic;
-        internal PelnoRo.Volume slSoundSrcMic;
-        internal CheckBox cbSoundSrcMicNoiseReduction;
-        internal ComboBox cbxSoundSrcMicNoiseReductionModel;
-        internal Slider slSoundSrcMicNoiseReductionRate;
-        internal CheckBox cbPushToTalk;
-        internal BBCustomControls.BBHotKey hkPushToTalk;
-        internal TextBlock lblSoundSrcAsioL;
-        internal ComboBox cbxSoundSrcAsioL;
-        internal TextBlock lblSoundSrcAsioR;
-        internal ComboBox cbxSoundSrcAsioR;
-        internal CheckBox cbSoundSrcPC;
-        internal RadioButton rbSoundSrcPCSystem;
-        internal ComboBox cbxSoundSrcPC;
-        internal BBCustomControls.BBSoundMeter smSoundSrcPC;
-        internal PelnoRo.Volume slSoundSrcPC;
-        internal RadioButton rbSoundSrcPCGame;
-        internal PelnoRo.Volume slSoundSrcGame;
-        internal CheckBox cbSoundsSeparateTracks;
-
-        internal TabItem tabSettingsStreaming;
-        internal ToggleButton btnStreamEnable;
-        internal RadioButton rbStreamTwitch;
-        internal TextBlock lblStreamTwitch;
-        internal TextBlock lblStreamTwitchState;
-        internal Button btnStreamTwitchPermission;
-        internal RadioButton rbStreamYouTube;
-        internal TextBlock lblStreamYouTube;
-        internal TextBlock lblStreamYouTubeState;
-        internal Button btnStreamYouTubePermission;
-        internal Button btnStreamYouTubeSettings;
-        internal RadioButton rbStreamCustom;
-        internal TextBlock lblStreamCustom;
-        internal TextBox edtStreamCustomServer;
-        internal TextBox edtStreamCustomKey;
-        internal TextBlock lblStreamToFacebooLink;
-        internal RadioButton rbStreamBitrateAdaptive;
-        internal RadioButton rbStreamBitrateCustom;
-        internal ComboBox cbxStreamBitrateCustom;
-        internal TextBlock lblx264EncoderFixedBitrateWarning;
-        internal CheckBox cbStreamSaveRecording;
-        internal UpDown udRTMPStreamDelay;
-        internal UpDown udRTMPOutputBitrateLimitKbps;
-
-        internal TabItem tabSettingsWebcam;
-        internal ToggleButton btnRecordWebcam;
-        internal StackPanel gridWebcam;
-        internal TextBlock lblRecordWebcamLink2;
-        internal ComboBox cbxWebcamSource;
-        internal CheckBox cbShowWebcamWhileRecording;
-        internal CheckBox cbWebcamRotate180;
-        internal CheckBox cbWebcamWide;
-        internal Slider slWebcamOpacity;
-        internal CheckBox cbWebcamOptimiseFormat;
-        internal StackPanel panelWebcamFormat;
-        internal ComboBox cbxWebcamFormat;
-        internal CheckBox cbUseChromaKey;
-        internal System.Windows.Controls.Image webcamImage;
-        internal RadioButton btnChromakeyGreen;
-        internal RadioButton btnChromakeyRed;
-        internal RadioButton btnChromakeyBlue;
-        internal Slider slChromaKeySensitivity;
-        internal RadioButton rbChromakeyNoBackground;
-        internal RadioButton rbChromakeyImageBackground;
-        internal Button btnChromakeyBackground;
-
-        internal TabItem tabSettingsHotkeys;
-        internal BBCustomControls.BBHotKey hkRecord;
-        internal BBCustomControls.BBHotKey hkPause;
-        internal BBCustomControls.BBHotKey hkClips;
-        internal BBCustomControls.BBHotKey hkScreenshot;
-        internal BBCustomControls.BBHotKey hkMarker;
-        internal TextBlock lblMuteMicrophone;
-        internal BBCustomControls.BBHotKey hkMuteMicrophone;
-        internal TextBlock lblRadialMenu;
-        internal BBCustomControls.BBHotKey hkRadialMenu;
-
-        internal TabItem tabSettingsOverlay;
-        internal Grid gridHUD;
-        internal TextBlock lblHUDShortcutReminder;
-        internal CheckBox cbHUDShowFPS;
-        internal CheckBox cbHUDShowRecordingDuration;
-        internal CheckBox cbHUDShowShortcutReminder;
-        internal CheckBox cbHUDHide;
-        internal CheckBox cbHUDVisibleInRecording;
-        internal CheckBox cbHUDShowInfo;
-        internal UpDown edtHUDInset;
-        internal BBCustomControls.BBEdgeSelector esHUDPosition;
-
-        internal TabItem tabSettingsCapture;
-        internal ComboBox cbxCursorRecording;
-        internal ComboBox cbxGameSwitching;
-        internal UpDown udSeconds;
-        internal TextBlock lblClipText;
-        internal TextBox edtSaveTo;
-        internal Button btnSaveTo;
-        internal TextBlock tbLimitDiskSpace;
-        internal Button btnLimitDiskSpace;
-        internal TextBlock tbDiskSpaceLimit;
-        internal TextBox edtScreenshotsDir;
-        internal Button btnScreenshotsDir;
-        internal TextBox edtExportsDir;
-        internal Button btnExportsDir;
-        internal TextBox edtVideoProjectsDir;
-        internal Button btnVideoProjectsDir;
-        internal ComboBox cbxXCloseOption;
-        internal CheckBox cbxEditAutoSave;
-        internal UpDown udKeepSpaceOnDisk;
-        internal TextBlock lblKeepSpaceOnDisk;
-
-        internal TabItem tabSettingsMarkers;
-        internal BBCustomControls.BBHotKey hkMarker2;
-
-        internal TabItem tabSettingsWebGames;
-        internal Button btnTestRegionSelection;
-        internal CheckBox cbChromeHookAllowed;
-        internal UpDown udChromeTopMargin;
-
-        internal TabItem tabSettingsCustomize;
-        internal Button btnResetBackground;
-        internal Button btnSelectBackground;
-        internal UpDown udPanelOpacity;
-
-        internal TabItem tabSettingsTest;
-        internal CheckBox cbUseCustomHomeUrl;
-        internal TextBox edtCustomHomeUrl;
-
-        internal TabItem tabMainSupport;
-        internal TextBlock lblViewTheHelp;
-        internal StackPanel pnlGoForums;
-        internal StackPanel pnlGoDiscord;
-        internal StackPanel pnlGoTwitter;
-        internal StackPanel pnlGoFacebook;
-        internal TextBlock lblSendReport;
-        internal ComboBox cbxLogLevel;
-        internal TextBlock lblAttributions;
-        internal TextBlock tbVersion;
-        internal TextBlock lblChangeLog;
-
-        internal TabItem tabMainRecordings;
-        internal Grid gridVideoListAndPlayer;
-        internal PelnoRo.VideoList videoList;
-        internal Grid gridVideo;
-        internal PelnoRo.VideoPlayer videoPlayer;
-        internal PelnoRo.ImageViewer imageViewer;
-        internal Border brdNoVideoSelected;
-        internal Grid gridVideoEditor;
-        internal PelnoRo.VideoEditor videoEditor;
-        internal Grid gridRecordingWarning;
-        internal Border brdRecordingWarning;
-        internal TextBlock tbRecordingWarningTime;
-        internal Button btnStopRecording;
-        internal TextBlock tbRecordingWarningShortcut;
-        internal Border brdStoppingRecordingWarning;
-        internal Border brdRecordingProcessingWarning;
-        internal TextBlock brdRecordingProcessingWarningText;
-
         /// <summary>
         /// Attaches every window, tray, settings and recordings handler. Each line uses +=, so a
         /// second call would attach every handler twice and each click would run twice. Call it
-        /// once, after all the fields above have been assigned; any field still null here throws
-        /// NullReferenceException.
+        /// once, after InitializeComponent and the tray item lookup have assigned the fields; any
+        /// field still null here throws NullReferenceException.
         /// </summary>
         private void ConnectLayoutEvents()
         {

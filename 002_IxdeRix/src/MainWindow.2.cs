@@ -5,7 +5,7 @@ using BBGamesRecorderCore;
 using BBLogLibraryCore;
 using PelnoRo;
 using IxdeRix.Properties;
-using BBUtils;
+using Syncfusion.Windows.Shared;
 using FBXPlayerCore;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Win32;
@@ -329,7 +329,7 @@ namespace IxdeRix
             if (videoEditor.IsEditing)
             {                
                 // make sure visual is saved (with add video transition case)
-                videoEditor.SaveVisualObject(saveAll: true);
+                videoEditor.SaveVisualObject(true);
 
                 int editor_VisualCount = videoEditor.VisualObjectsCount;
                 bool editor_Modidied = videoEditor.Modified;
@@ -370,7 +370,7 @@ namespace IxdeRix
                 app.fbxWeb.UpdateMovieStat(new FBX_UpdateMovieStatEditObjectsCount(recInfo.StatId, editor_VisualCount));
 
                 if (editor_Modidied)
-                    app.fbxWeb.UpdateMovieStat(new FBX_UpdateMovieStatEdited(recInfo.StatId));
+                    app.fbxWeb.UpdateMovieStat(new FBX_UpdateMovieStatEdited(recInfo.StatId, editor_Modidied));
 
                 foreach (var s in stickers)
                     app.fbxWeb.AddUsageStat(UsageStatAction.EditAddSticker, s, 1);

@@ -5,7 +5,6 @@ using BBGamesRecorderCore;
 using BBLogLibraryCore;
 using PelnoRo;
 using BBStyle;
-using BBUtils;
 using FBXPlayerCore;
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json;

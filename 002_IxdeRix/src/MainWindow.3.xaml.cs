@@ -18,8 +18,6 @@ namespace IxdeRix
     using System.Windows.Media.Effects;
     using System.Windows.Controls.Primitives;
     using System.Security.Cryptography;
-    using Utilities;
-    using FBXPlayerWPF;
     using BBStyle;
     using PrideVex;
     using System.Windows.Media.Animation;
@@ -54,12 +52,6 @@ namespace IxdeRix
             btnAccount = TitleBarTemplate.FindName("btnAccount", TitleBar) as ToggleButton;
             pnlLowMemory = TitleBarTemplate.FindName("pnlLowMemory", TitleBar) as StackPanel;
             popupLowMemory = TitleBarTemplate.FindName("popupLowMemory", TitleBar) as Popup;
-            contextMenuTrayIcon = Resources["contextMenuTrayIcon"] as ContextMenu;
-            trayStopRecording = LogicalTreeHelper.FindLogicalNode(contextMenuTrayIcon, "trayStopRecording") as MenuItem;
-            trayStopRecordingSeparator = LogicalTreeHelper.FindLogicalNode(contextMenuTrayIcon, "trayStopRecordingSeparator") as Separator;
-            trayShowFBX = LogicalTreeHelper.FindLogicalNode(contextMenuTrayIcon, "trayShowFBX") as MenuItem;
-            trayViewCaptures = LogicalTreeHelper.FindLogicalNode(contextMenuTrayIcon, "trayViewCaptures") as MenuItem;
-            trayExit = LogicalTreeHelper.FindLogicalNode(contextMenuTrayIcon, "trayExit") as MenuItem;
 
             EnableTitleBar(true);
 

@@ -31,9 +31,6 @@ namespace IxdeRix
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    [ClassInterface(ClassInterfaceType.None)]
-    [ComVisible(true)]
-    [Guid("7150C37D-66E8-4943-B728-511215C4E222")]
     public partial class MainWindow : ChromelessWindow, IGUIInteraction, IFBXWebComm
     {
         private void SetupVideoOld()
@@ -41,8 +38,8 @@ namespace IxdeRix
             BBLog.Info(MethodBase.GetCurrentMethod(), "Enter");
             cbxVideo.Items.Clear();
             List<BBVideoCodec> codecs = new List<BBVideoCodec>();
-            codecs.Add(new BBVideoCodec() { Value = Resources.hardware_accelerated, Header = true });
-            codecs.Add(new BBVideoCodec() { Value = Resources.software, Header = true });
+            codecs.Add(new BBVideoCodec() { Value = Properties.Resources.hardware_accelerated, Header = true });
+            codecs.Add(new BBVideoCodec() { Value = Properties.Resources.software, Header = true });
             bool bHWCodecsExists = false;
             bool bx264Exists = false;
             List<BBVideoH264Encoder> lMFencoders = null;
@@ -83,7 +80,7 @@ namespace IxdeRix
                                 mfCodec.Value = lMFencoders[indMF].Name;
 
                                 if (!bIsHardware)
-                                    mfCodec.ValueAlt = Resources.Better_quality_higher_CPU_usage;
+                                    mfCodec.ValueAlt = Properties.Resources.Better_quality_higher_CPU_usage;
                                 else if (mfCodec.Hardware)
                                 {
                                     if (mfCodec.Value.ToLower().Contains("nvidia"))
@@ -185,9 +182,9 @@ namespace IxdeRix
                         item.Value =  PrideVex.BBUtils.GetEnumDescription(encoder);
                         item.Hardware = isHardware;
                         if (encoder == BBVideoEncoder.x264vfw) // the best x264 codecs
-                            item.ValueAlt = Resources.x264_best_CPU_and_quality;
+                            item.ValueAlt = Properties.Resources.x264_best_CPU_and_quality;
                         else if (encoder == BBVideoEncoder.OpenH264) // the worst x264 coded
-                            item.ValueAlt = Resources.Lower_quality_lower_CPU_usage;
+                            item.ValueAlt = Properties.Resources.Lower_quality_lower_CPU_usage;
                         // This is a separate if chain from the x264/OpenH264 one above. A vendor
                         // label set here replaces any earlier ValueAlt for NVEnc, Intel or AMD.
                         if (encoder == BBVideoEncoder.NVEnc)
@@ -287,7 +284,7 @@ namespace IxdeRix
             // devices are appended after it without their own default row.
             if (audioEndpoints.Count != 0)
             {
-                cbxSoundSrcMic.Items.Add(Resources.Default);
+                cbxSoundSrcMic.Items.Add(Properties.Resources.Default);
                 foreach (BBAudioEndpoint aEndpoint in audioEndpoints)
                 {
                     cbxSoundSrcMic.Items.Add(aEndpoint);
@@ -323,7 +320,7 @@ namespace IxdeRix
             audioEndpoints = BBAudio.EnumerateAudioEndpoints(false);
             if (audioEndpoints.Count != 0)
             {
-                cbxSoundSrcPC.Items.Add(Resources.Default);
+                cbxSoundSrcPC.Items.Add(Properties.Resources.Default);
                 foreach (BBAudioEndpoint aEndpoint in audioEndpoints)
                 {
                     cbxSoundSrcPC.Items.Add(aEndpoint);
@@ -605,7 +602,7 @@ namespace IxdeRix
             SetUIToWebBrowser();
 
             string sHK = HotkeyToDisplayHotkey(app.settings.HotKeys[THotKeysCore.Name(THotKeysCore.SAVENLASTSECONDS)]);
-            lblClipText.Text = String.Format(Resources.seconds_of_gameplay, sHK);
+            lblClipText.Text = String.Format(Properties.Resources.seconds_of_gameplay, sHK);
 
             OnSettingChanged();
 
@@ -705,7 +702,7 @@ namespace IxdeRix
         {
             BBLog.Info(MethodBase.GetCurrentMethod(), "Enter");
 
-            lblKeepSpaceOnDisk.Text = String.Format(Resources.Mb_free_space_remains_on_the_drive, GetSavePathDriveLetter());
+            lblKeepSpaceOnDisk.Text = String.Format(Properties.Resources.Mb_free_space_remains_on_the_drive, GetSavePathDriveLetter());
 
             BBLog.Info(MethodBase.GetCurrentMethod(), "Exit");
         }

@@ -257,9 +257,10 @@ namespace IxdeRix
                             BBDialog dlg = BBDialog.Create(dlgOpts);
                             // Runs when the dialog closes; the first button maps to Yes and opens
                             // the exported file's folder.
-                            dlg.BeforeActionEvent += delegate (BBDialog obj)
+                            dlg.BeforeActionEvent += delegate (BBDialogResult kind, out bool cancelAction)
                             {
-                                if (obj.DialogResult == BBDialogResult.Yes)
+                                cancelAction = false;
+                                if (kind == BBDialogResult.Yes)
                                 {
                                     BBUtils.OpenFileFolder(outPath);
                                 }
@@ -455,7 +456,7 @@ namespace IxdeRix
                 sd.Title = Properties.Resources.Save_As;
                 sd.Filter = Properties.Resources.Dialog_mp4_filter;
                 sd.InitialDirectory = app.settings.ExportPath;
-                sd.FileName = recInfo.Title.GetSafeFileName(false);
+                sd.FileName = BBUtils.GetSafeFileName(recInfo.Title, false);
                 sd.OverwritePrompt = true;
 
                 if (sd.ShowDialog() == true)

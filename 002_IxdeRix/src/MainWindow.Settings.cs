@@ -7,17 +7,13 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Threading.Tasks;
-using BBApiLib;
 using PrideVex;
 using BBCustomControls;
-using BBDeviceLib;
 using BBGamesRecorderCore;
 using BBLogLibraryCore;
 using PelnoRo;
 using BBStyle;
 using Microsoft.VisualBasic.FileIO;
-using Syncfusion.Licensing;
-using Size = FBXPlayerCore.Size;
 using System.Text.RegularExpressions;
 using IxdeRix.Properties;
 using System.Windows.Input;
@@ -26,7 +22,6 @@ using Microsoft.Web.WebView2.Wpf;
 using System.Net.Http;
 using Syncfusion.Windows.Shared;
 using static BBGamesRecorderCore.ReplayManager.Tlayouts;
-using PrideVex.Apis;
 using System.Xml.Serialization;
 using System.Windows.Resources;
 
@@ -207,6 +202,61 @@ namespace IxdeRix
             StreamParams res = null;
             error = StreamProviderCall(provider, StreamProviderMethod.GetStreamingParams, ref res, null, cancelToken);
             BBLog.Info(MethodInfo.GetCurrentMethod(), "Exit");
+            return res;
+        }
+
+        /// <summary>
+        /// Calls the provider's social client with the token the web service keeps for it. For
+        /// GetStreamingParams p is set only on success; with UpdateBeforeRecord a YouTube call
+        /// creates a new broadcast from the saved YouTube stream settings.
+        /// </summary>
+        private VideoStreamResult StreamProviderCall(string provider, StreamProviderMethod method, ref StreamParams p, StreamProviderCallParams prm, CancellationToken? cancelToken = null)
+        {
+            BBLog.Info(MethodInfo.GetCurrentMethod(), "Enter provider: {0}, method: {1}", provider, method);
+            var token = app.fbxWeb.GetAuthProviderToken(provider, "stream");
+            if (token == null || token.Result != FBXWebResult.OK)
+            {
+                BBLog.Error(MethodInfo.GetCurrentMethod(), "Exit, no token: {0}", token?.Result);
+                return token != null && token.Result == FBXWebResult.ConnectionProblem ? VideoStreamResult.ConnectionProblem : VideoStreamResult.Error;
+            }
+            if (cancelToken.HasValue && cancelToken.Value.IsCancellationRequested)
+            {
+                BBLog.Info(MethodInfo.GetCurrentMethod(), "Exit, cancelled");
+                return VideoStreamResult.Error;
+            }
+
+            VideoStreamResult res = VideoStreamResult.Error;
+            using (var client = PrideVex.Social.SocialClient.GetClient(provider))
+            {
+                if (client != null)
+                {
+                    client.SetAccessToken(token.AuthToken.ClientId, token.AuthToken.UserId, token.AuthToken.AccessToken);
+                    if (method == StreamProviderMethod.StopStream)
+                    {
+                        res = (client as PrideVex.Social.FacebookClient)?.StopStream(p?.VideoId) ?? VideoStreamResult.Error;
+                    }
+                    else
+                    {
+                        PrideVex.Social.VideoStreamParams vsp;
+                        var ys = app.commonSettings.YoutubeStream;
+                        if (prm != null && prm.UpdateBeforeRecord && client is PrideVex.Social.GoogleClient google && ys != null)
+                        {
+                            // The dialog lists Public, Unlisted, Private in that order.
+                            var privacy = new[] { PrideVex.Social.GoogleClient.LiveStreamPrivacy.Public, PrideVex.Social.GoogleClient.LiveStreamPrivacy.Unlisted, PrideVex.Social.GoogleClient.LiveStreamPrivacy.Private };
+                            res = google.CreateNewStream(ys.Title, ys.Description, ys.Tags, privacy[ys.Privacy], out vsp);
+                        }
+                        else
+                        {
+                            res = client.GetStreamingParams(out vsp);
+                        }
+                        if (res == VideoStreamResult.Success && vsp != null)
+                        {
+                            p = new StreamParams() { VideoId = vsp.VideoId, RTMPUrl = vsp.URL, StreamKey = vsp.Key, AuthToken = token.AuthToken };
+                        }
+                    }
+                }
+            }
+            BBLog.Info(MethodInfo.GetCurrentMethod(), "Exit with {0}", res);
             return res;
         }
 

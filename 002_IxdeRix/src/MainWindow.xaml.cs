@@ -256,6 +256,13 @@ namespace IxdeRix
             UpdateCrashInfo(BBGamesRecorderState.UIInit);
 
             InitializeComponent();
+            contextMenuTrayIcon = Resources["contextMenuTrayIcon"] as ContextMenu;
+            trayStopRecording = LogicalTreeHelper.FindLogicalNode(contextMenuTrayIcon, "trayStopRecording") as MenuItem;
+            trayStopRecordingSeparator = LogicalTreeHelper.FindLogicalNode(contextMenuTrayIcon, "trayStopRecordingSeparator") as Separator;
+            trayShowFBX = LogicalTreeHelper.FindLogicalNode(contextMenuTrayIcon, "trayShowFBX") as MenuItem;
+            trayViewCaptures = LogicalTreeHelper.FindLogicalNode(contextMenuTrayIcon, "trayViewCaptures") as MenuItem;
+            trayExit = LogicalTreeHelper.FindLogicalNode(contextMenuTrayIcon, "trayExit") as MenuItem;
+            ConnectLayoutEvents();
             ProductVersion = BBUtils.GetApplicationVersion();
 
             UpdateUserState();

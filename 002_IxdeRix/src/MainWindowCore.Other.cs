@@ -185,7 +185,7 @@ namespace IxdeRix
         /// With checkDiskLimit set, prunes over the limit first and then drops entries missing from
         /// disk, so removed files also leave the list before it is saved and shown.
         /// </summary>
-        private void UpdateRecordsList(bool checkDiskLimit)
+        private void UpdateRecordsList(bool checkDiskLimit = false)
         {
             if (checkDiskLimit) //checkDiskLimit
             {
@@ -300,7 +300,6 @@ namespace IxdeRix
             CheckSpaceOnDisk();
         }
 
-        TimeSpan lastRecordingTime = TimeSpan.Zero;
         private void UpdateRecordingWarningTime()
         {
             //update counter         

@@ -114,14 +114,16 @@ namespace IxdeRix
     {
         Normal,
         Silent,
-        AccountSwitch
+        AccountSwitch,
+        AppExit = Normal
     }
 
     public enum FBXWebResult
     {
         Success,
         Failed,
-        ConnectionProblem
+        ConnectionProblem,
+        OK = Success
     }
 
     public enum SendMovieStatRes
