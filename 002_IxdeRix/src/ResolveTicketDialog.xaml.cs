@@ -26,7 +26,6 @@ namespace IxdeRix
         public ResolveTicketDialog(FBXWeb fbxWeb, FBXTicketResult ticket, bool forceLogin)
         {
             InitializeComponent();
-            AllowsTransparency = true;
             this.fbxWeb = fbxWeb;
             this.ticket = ticket;
             this.forceLogin = forceLogin;
