@@ -27,6 +27,9 @@ namespace PelnoRo
 			BBLog.Info(MethodInfo.GetCurrentMethod(), "Enter");
 
 			InitializeComponent();
+			// The ratios, read back as text by VideoEditor.dlgBulletTime_Action.
+			cbxRatio.ItemsSource = new string[] { "2", "4" };
+			cbxRatio.SelectedIndex = 0;
 
 			BBLog.Info(MethodInfo.GetCurrentMethod(), "Exit");
 		}

@@ -206,6 +206,8 @@ namespace PelnoRo
             BBLog.Info(MethodBase.GetCurrentMethod(), "Enter");
 
             InitializeComponent();
+            // The dialogs find the editor through their DataContext (PlayFxDialog.UpdateMargins).
+            DataContext = this;
             ExecutingCommand = false;
 			timeline.videoEditor = this;
             IsEditing = false;

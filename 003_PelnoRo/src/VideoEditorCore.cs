@@ -209,7 +209,11 @@ namespace PelnoRo
                 return false;
             }
             string path = OutFilePath;
+            // The reopened engine starts at full volume; the player's level is kept.
+            double volume = FBXEditorCore.MasterVolume;
             bool res = OpenVideo(path, project.ProjectPath, isClip, null, renderer);
+            if (res)
+                FBXEditorCore.MasterVolume = volume;
 
             BBLog.Info(MethodBase.GetCurrentMethod(), "Exit with {0}", res);
             return res;

@@ -216,8 +216,8 @@ namespace PelnoRo
             }
             else if (Editor.IsOpened && holdCount == 0)
             {
-                // From the end of the video, playback starts again from the beginning.
-                if (Position >= VideoDuration)
+                // From the last frame, playback starts again from the beginning.
+                if (Editor.GetCurrentFrame() + 1 >= Editor.GetVideoFramesNumber())
                     Seek(0);
                 loopEnd = null;
                 StartPlayback();

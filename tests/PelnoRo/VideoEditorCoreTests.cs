@@ -91,6 +91,16 @@ namespace BradeVan.Tests
         }
 
         [Fact]
+        public void ProjectConversion_KeepsThePlayerVolume()
+        {
+            // The first edit of a plain video reopens the engine on the new project.
+            editor.FBXEditorCore.MasterVolume = 0.25;
+            bool isProjectEmpty;
+            Assert.True(editor.UpdateEditorProject("Volume", Path.Combine(folder, "projects"), out isProjectEmpty));
+            Assert.Equal(0.25, editor.FBXEditorCore.MasterVolume, 3);
+        }
+
+        [Fact]
         public void Timelapse_KeepsEveryNthFrameOfTheRange()
         {
             Assert.Equal(CommandResult.Success, editor.ChangeSpeed(null, 0, editor.GetVideoFrameTime(9), 1.0 / 2.0));

@@ -26,5 +26,30 @@ namespace PelnoRo.Visual
         {
             return b == null ? null : new SerializableBrush() { brush = b };
         }
+
+        /// <summary>
+        /// The edit controls compare a stored brush with their own by reference
+        /// (VOTextBoxControl.HasChanged): that compares the brush held, not this wrapper.
+        /// </summary>
+        public static bool operator ==(SerializableBrush a, object b)
+        {
+            SerializableBrush other = b as SerializableBrush;
+            return ReferenceEquals(ReferenceEquals(a, null) ? null : a.brush, ReferenceEquals(other, null) ? b : other.brush);
+        }
+
+        public static bool operator !=(SerializableBrush a, object b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return this == obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return brush == null ? 0 : brush.GetHashCode();
+        }
     }
 }
