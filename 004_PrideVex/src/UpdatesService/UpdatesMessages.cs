@@ -17,10 +17,6 @@ namespace PrideVex.UpdatesService {
         
         public GetAdvertsRequest() {
         }
-        
-        public GetAdvertsRequest(GetAdvertsRequestBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -37,11 +33,6 @@ namespace PrideVex.UpdatesService {
         
         public GetAdvertsRequestBody() {
         }
-        
-        public GetAdvertsRequestBody(string version, string lang) {
-            this.version = version;
-            this.lang = lang;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -52,13 +43,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAdvertsResponse", Namespace="http://tempuri.org/", Order=0)]
         public GetAdvertsResponseBody Body;
-        
-        public GetAdvertsResponse() {
-        }
-        
-        public GetAdvertsResponse(GetAdvertsResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -69,13 +53,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string GetAdvertsResult;
-        
-        public GetAdvertsResponseBody() {
-        }
-        
-        public GetAdvertsResponseBody(string GetAdvertsResult) {
-            this.GetAdvertsResult = GetAdvertsResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -88,10 +65,6 @@ namespace PrideVex.UpdatesService {
         public GetAdvertFilesRequestBody Body;
         
         public GetAdvertFilesRequest() {
-        }
-        
-        public GetAdvertFilesRequest(GetAdvertFilesRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -109,11 +82,6 @@ namespace PrideVex.UpdatesService {
         
         public GetAdvertFilesRequestBody() {
         }
-        
-        public GetAdvertFilesRequestBody(string version, string lang) {
-            this.version = version;
-            this.lang = lang;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -124,13 +92,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAdvertFilesResponse", Namespace="http://tempuri.org/", Order=0)]
         public GetAdvertFilesResponseBody Body;
-        
-        public GetAdvertFilesResponse() {
-        }
-        
-        public GetAdvertFilesResponse(GetAdvertFilesResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -141,13 +102,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string GetAdvertFilesResult;
-        
-        public GetAdvertFilesResponseBody() {
-        }
-        
-        public GetAdvertFilesResponseBody(string GetAdvertFilesResult) {
-            this.GetAdvertFilesResult = GetAdvertFilesResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -160,10 +114,6 @@ namespace PrideVex.UpdatesService {
         public GetProductLastBuildRequestBody Body;
         
         public GetProductLastBuildRequest() {
-        }
-        
-        public GetProductLastBuildRequest(GetProductLastBuildRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -184,12 +134,6 @@ namespace PrideVex.UpdatesService {
         
         public GetProductLastBuildRequestBody() {
         }
-        
-        public GetProductLastBuildRequestBody(string productName, bool release, bool forceUpdate) {
-            this.productName = productName;
-            this.release = release;
-            this.forceUpdate = forceUpdate;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -200,13 +144,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetProductLastBuildResponse", Namespace="http://tempuri.org/", Order=0)]
         public GetProductLastBuildResponseBody Body;
-        
-        public GetProductLastBuildResponse() {
-        }
-        
-        public GetProductLastBuildResponse(GetProductLastBuildResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -223,15 +160,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string updateUrl;
-        
-        public GetProductLastBuildResponseBody() {
-        }
-        
-        public GetProductLastBuildResponseBody(bool GetProductLastBuildResult, string version, string updateUrl) {
-            this.GetProductLastBuildResult = GetProductLastBuildResult;
-            this.version = version;
-            this.updateUrl = updateUrl;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -244,10 +172,6 @@ namespace PrideVex.UpdatesService {
         public GetProductBuildsRequestBody Body;
         
         public GetProductBuildsRequest() {
-        }
-        
-        public GetProductBuildsRequest(GetProductBuildsRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -265,11 +189,6 @@ namespace PrideVex.UpdatesService {
         
         public GetProductBuildsRequestBody() {
         }
-        
-        public GetProductBuildsRequestBody(string productName, bool release) {
-            this.productName = productName;
-            this.release = release;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -280,13 +199,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetProductBuildsResponse", Namespace="http://tempuri.org/", Order=0)]
         public GetProductBuildsResponseBody Body;
-        
-        public GetProductBuildsResponse() {
-        }
-        
-        public GetProductBuildsResponse(GetProductBuildsResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -297,13 +209,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public BuildDetails[] GetProductBuildsResult;
-        
-        public GetProductBuildsResponseBody() {
-        }
-        
-        public GetProductBuildsResponseBody(BuildDetails[] GetProductBuildsResult) {
-            this.GetProductBuildsResult = GetProductBuildsResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -316,10 +221,6 @@ namespace PrideVex.UpdatesService {
         public GetDownloadsCountRequestBody Body;
         
         public GetDownloadsCountRequest() {
-        }
-        
-        public GetDownloadsCountRequest(GetDownloadsCountRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -340,12 +241,6 @@ namespace PrideVex.UpdatesService {
         
         public GetDownloadsCountRequestBody() {
         }
-        
-        public GetDownloadsCountRequestBody(string productName, System.DateTime fromDate, System.DateTime toDate) {
-            this.productName = productName;
-            this.fromDate = fromDate;
-            this.toDate = toDate;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -356,13 +251,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetDownloadsCountResponse", Namespace="http://tempuri.org/", Order=0)]
         public GetDownloadsCountResponseBody Body;
-        
-        public GetDownloadsCountResponse() {
-        }
-        
-        public GetDownloadsCountResponse(GetDownloadsCountResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -373,13 +261,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
         public int GetDownloadsCountResult;
-        
-        public GetDownloadsCountResponseBody() {
-        }
-        
-        public GetDownloadsCountResponseBody(int GetDownloadsCountResult) {
-            this.GetDownloadsCountResult = GetDownloadsCountResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -392,10 +273,6 @@ namespace PrideVex.UpdatesService {
         public UploadNewBuildRequestBody Body;
         
         public UploadNewBuildRequest() {
-        }
-        
-        public UploadNewBuildRequest(UploadNewBuildRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -422,14 +299,6 @@ namespace PrideVex.UpdatesService {
         
         public UploadNewBuildRequestBody() {
         }
-        
-        public UploadNewBuildRequestBody(string productName, string version, int svnId, byte[] data, string fileName) {
-            this.productName = productName;
-            this.version = version;
-            this.svnId = svnId;
-            this.data = data;
-            this.fileName = fileName;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -440,13 +309,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="UploadNewBuildResponse", Namespace="http://tempuri.org/", Order=0)]
         public UploadNewBuildResponseBody Body;
-        
-        public UploadNewBuildResponse() {
-        }
-        
-        public UploadNewBuildResponse(UploadNewBuildResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -454,9 +316,6 @@ namespace PrideVex.UpdatesService {
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
     [System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
     public partial class UploadNewBuildResponseBody {
-        
-        public UploadNewBuildResponseBody() {
-        }
             }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -469,10 +328,6 @@ namespace PrideVex.UpdatesService {
         public GetProductUpdateTypeRequestBody Body;
         
         public GetProductUpdateTypeRequest() {
-        }
-        
-        public GetProductUpdateTypeRequest(GetProductUpdateTypeRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -487,10 +342,6 @@ namespace PrideVex.UpdatesService {
         
         public GetProductUpdateTypeRequestBody() {
         }
-        
-        public GetProductUpdateTypeRequestBody(string productName) {
-            this.productName = productName;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -501,13 +352,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetProductUpdateTypeResponse", Namespace="http://tempuri.org/", Order=0)]
         public GetProductUpdateTypeResponseBody Body;
-        
-        public GetProductUpdateTypeResponse() {
-        }
-        
-        public GetProductUpdateTypeResponse(GetProductUpdateTypeResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -518,13 +362,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string GetProductUpdateTypeResult;
-        
-        public GetProductUpdateTypeResponseBody() {
-        }
-        
-        public GetProductUpdateTypeResponseBody(string GetProductUpdateTypeResult) {
-            this.GetProductUpdateTypeResult = GetProductUpdateTypeResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -537,10 +374,6 @@ namespace PrideVex.UpdatesService {
         public IsBBProductRequestBody Body;
         
         public IsBBProductRequest() {
-        }
-        
-        public IsBBProductRequest(IsBBProductRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -555,10 +388,6 @@ namespace PrideVex.UpdatesService {
         
         public IsBBProductRequestBody() {
         }
-        
-        public IsBBProductRequestBody(string productName) {
-            this.productName = productName;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -569,13 +398,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="IsBBProductResponse", Namespace="http://tempuri.org/", Order=0)]
         public IsBBProductResponseBody Body;
-        
-        public IsBBProductResponse() {
-        }
-        
-        public IsBBProductResponse(IsBBProductResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -586,13 +408,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
         public bool IsBBProductResult;
-        
-        public IsBBProductResponseBody() {
-        }
-        
-        public IsBBProductResponseBody(bool IsBBProductResult) {
-            this.IsBBProductResult = IsBBProductResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -605,10 +420,6 @@ namespace PrideVex.UpdatesService {
         public GetProductInstallerRequestBody Body;
         
         public GetProductInstallerRequest() {
-        }
-        
-        public GetProductInstallerRequest(GetProductInstallerRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -626,11 +437,6 @@ namespace PrideVex.UpdatesService {
         
         public GetProductInstallerRequestBody() {
         }
-        
-        public GetProductInstallerRequestBody(string appXML, string productName) {
-            this.appXML = appXML;
-            this.productName = productName;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -641,13 +447,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetProductInstallerResponse", Namespace="http://tempuri.org/", Order=0)]
         public GetProductInstallerResponseBody Body;
-        
-        public GetProductInstallerResponse() {
-        }
-        
-        public GetProductInstallerResponse(GetProductInstallerResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -658,13 +457,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public UpdateCheckDetails GetProductInstallerResult;
-        
-        public GetProductInstallerResponseBody() {
-        }
-        
-        public GetProductInstallerResponseBody(UpdateCheckDetails GetProductInstallerResult) {
-            this.GetProductInstallerResult = GetProductInstallerResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -677,10 +469,6 @@ namespace PrideVex.UpdatesService {
         public CheckForUpdateMsiAllVersionRequestBody Body;
         
         public CheckForUpdateMsiAllVersionRequest() {
-        }
-        
-        public CheckForUpdateMsiAllVersionRequest(CheckForUpdateMsiAllVersionRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -701,12 +489,6 @@ namespace PrideVex.UpdatesService {
         
         public CheckForUpdateMsiAllVersionRequestBody() {
         }
-        
-        public CheckForUpdateMsiAllVersionRequestBody(string appXML, string productName, string quality) {
-            this.appXML = appXML;
-            this.productName = productName;
-            this.quality = quality;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -717,13 +499,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckForUpdateMsiAllVersionResponse", Namespace="http://tempuri.org/", Order=0)]
         public CheckForUpdateMsiAllVersionResponseBody Body;
-        
-        public CheckForUpdateMsiAllVersionResponse() {
-        }
-        
-        public CheckForUpdateMsiAllVersionResponse(CheckForUpdateMsiAllVersionResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -734,13 +509,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public UpdateCheckDetails CheckForUpdateMsiAllVersionResult;
-        
-        public CheckForUpdateMsiAllVersionResponseBody() {
-        }
-        
-        public CheckForUpdateMsiAllVersionResponseBody(UpdateCheckDetails CheckForUpdateMsiAllVersionResult) {
-            this.CheckForUpdateMsiAllVersionResult = CheckForUpdateMsiAllVersionResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -753,10 +521,6 @@ namespace PrideVex.UpdatesService {
         public CheckForUpdateForDownloadsRequestBody Body;
         
         public CheckForUpdateForDownloadsRequest() {
-        }
-        
-        public CheckForUpdateForDownloadsRequest(CheckForUpdateForDownloadsRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -777,12 +541,6 @@ namespace PrideVex.UpdatesService {
         
         public CheckForUpdateForDownloadsRequestBody() {
         }
-        
-        public CheckForUpdateForDownloadsRequestBody(string appXML, string productName, string quality) {
-            this.appXML = appXML;
-            this.productName = productName;
-            this.quality = quality;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -793,13 +551,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckForUpdateForDownloadsResponse", Namespace="http://tempuri.org/", Order=0)]
         public CheckForUpdateForDownloadsResponseBody Body;
-        
-        public CheckForUpdateForDownloadsResponse() {
-        }
-        
-        public CheckForUpdateForDownloadsResponse(CheckForUpdateForDownloadsResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -810,13 +561,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public UpdateCheckDetails CheckForUpdateForDownloadsResult;
-        
-        public CheckForUpdateForDownloadsResponseBody() {
-        }
-        
-        public CheckForUpdateForDownloadsResponseBody(UpdateCheckDetails CheckForUpdateForDownloadsResult) {
-            this.CheckForUpdateForDownloadsResult = CheckForUpdateForDownloadsResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -829,10 +573,6 @@ namespace PrideVex.UpdatesService {
         public CheckForUpdateMsiRequestBody Body;
         
         public CheckForUpdateMsiRequest() {
-        }
-        
-        public CheckForUpdateMsiRequest(CheckForUpdateMsiRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -853,12 +593,6 @@ namespace PrideVex.UpdatesService {
         
         public CheckForUpdateMsiRequestBody() {
         }
-        
-        public CheckForUpdateMsiRequestBody(string appXML, string productName, string quality) {
-            this.appXML = appXML;
-            this.productName = productName;
-            this.quality = quality;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -869,13 +603,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckForUpdateMsiResponse", Namespace="http://tempuri.org/", Order=0)]
         public CheckForUpdateMsiResponseBody Body;
-        
-        public CheckForUpdateMsiResponse() {
-        }
-        
-        public CheckForUpdateMsiResponse(CheckForUpdateMsiResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -886,13 +613,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public UpdateCheckDetails CheckForUpdateMsiResult;
-        
-        public CheckForUpdateMsiResponseBody() {
-        }
-        
-        public CheckForUpdateMsiResponseBody(UpdateCheckDetails CheckForUpdateMsiResult) {
-            this.CheckForUpdateMsiResult = CheckForUpdateMsiResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -905,10 +625,6 @@ namespace PrideVex.UpdatesService {
         public CheckForUpdateMsi_VCRequestBody Body;
         
         public CheckForUpdateMsi_VCRequest() {
-        }
-        
-        public CheckForUpdateMsi_VCRequest(CheckForUpdateMsi_VCRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -932,13 +648,6 @@ namespace PrideVex.UpdatesService {
         
         public CheckForUpdateMsi_VCRequestBody() {
         }
-        
-        public CheckForUpdateMsi_VCRequestBody(string appXML, string productName, string quality, int buildsCount) {
-            this.appXML = appXML;
-            this.productName = productName;
-            this.quality = quality;
-            this.buildsCount = buildsCount;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -949,13 +658,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckForUpdateMsi_VCResponse", Namespace="http://tempuri.org/", Order=0)]
         public CheckForUpdateMsi_VCResponseBody Body;
-        
-        public CheckForUpdateMsi_VCResponse() {
-        }
-        
-        public CheckForUpdateMsi_VCResponse(CheckForUpdateMsi_VCResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -969,14 +671,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(Order=1)]
         public int buildsCount;
-        
-        public CheckForUpdateMsi_VCResponseBody() {
-        }
-        
-        public CheckForUpdateMsi_VCResponseBody(UpdateCheckDetails CheckForUpdateMsi_VCResult, int buildsCount) {
-            this.CheckForUpdateMsi_VCResult = CheckForUpdateMsi_VCResult;
-            this.buildsCount = buildsCount;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -989,10 +683,6 @@ namespace PrideVex.UpdatesService {
         public CheckForUpdate_FilesListRequestBody Body;
         
         public CheckForUpdate_FilesListRequest() {
-        }
-        
-        public CheckForUpdate_FilesListRequest(CheckForUpdate_FilesListRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -1016,13 +706,6 @@ namespace PrideVex.UpdatesService {
         
         public CheckForUpdate_FilesListRequestBody() {
         }
-        
-        public CheckForUpdate_FilesListRequestBody(string appXML, string productName, string quality, FileDetails[] clientFiles) {
-            this.appXML = appXML;
-            this.productName = productName;
-            this.quality = quality;
-            this.clientFiles = clientFiles;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1033,13 +716,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="CheckForUpdate_FilesListResponse", Namespace="http://tempuri.org/", Order=0)]
         public CheckForUpdate_FilesListResponseBody Body;
-        
-        public CheckForUpdate_FilesListResponse() {
-        }
-        
-        public CheckForUpdate_FilesListResponse(CheckForUpdate_FilesListResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1050,13 +726,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public UpdateCheckDetails CheckForUpdate_FilesListResult;
-        
-        public CheckForUpdate_FilesListResponseBody() {
-        }
-        
-        public CheckForUpdate_FilesListResponseBody(UpdateCheckDetails CheckForUpdate_FilesListResult) {
-            this.CheckForUpdate_FilesListResult = CheckForUpdate_FilesListResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1069,10 +738,6 @@ namespace PrideVex.UpdatesService {
         public UpdateDownloadsInfoRequestBody Body;
         
         public UpdateDownloadsInfoRequest() {
-        }
-        
-        public UpdateDownloadsInfoRequest(UpdateDownloadsInfoRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -1090,11 +755,6 @@ namespace PrideVex.UpdatesService {
         
         public UpdateDownloadsInfoRequestBody() {
         }
-        
-        public UpdateDownloadsInfoRequestBody(string xml, string app) {
-            this.xml = xml;
-            this.app = app;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1105,13 +765,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="UpdateDownloadsInfoResponse", Namespace="http://tempuri.org/", Order=0)]
         public UpdateDownloadsInfoResponseBody Body;
-        
-        public UpdateDownloadsInfoResponse() {
-        }
-        
-        public UpdateDownloadsInfoResponse(UpdateDownloadsInfoResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1122,13 +775,6 @@ namespace PrideVex.UpdatesService {
         
         [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
         public long UpdateDownloadsInfoResult;
-        
-        public UpdateDownloadsInfoResponseBody() {
-        }
-        
-        public UpdateDownloadsInfoResponseBody(long UpdateDownloadsInfoResult) {
-            this.UpdateDownloadsInfoResult = UpdateDownloadsInfoResult;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1141,10 +787,6 @@ namespace PrideVex.UpdatesService {
         public RegisterUserRequestBody Body;
         
         public RegisterUserRequest() {
-        }
-        
-        public RegisterUserRequest(RegisterUserRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -1162,11 +804,6 @@ namespace PrideVex.UpdatesService {
         
         public RegisterUserRequestBody() {
         }
-        
-        public RegisterUserRequestBody(string appXML, UserDetails userDetails) {
-            this.appXML = appXML;
-            this.userDetails = userDetails;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1177,13 +814,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="RegisterUserResponse", Namespace="http://tempuri.org/", Order=0)]
         public RegisterUserResponseBody Body;
-        
-        public RegisterUserResponse() {
-        }
-        
-        public RegisterUserResponse(RegisterUserResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1191,9 +821,6 @@ namespace PrideVex.UpdatesService {
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
     [System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
     public partial class RegisterUserResponseBody {
-        
-        public RegisterUserResponseBody() {
-        }
             }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1206,10 +833,6 @@ namespace PrideVex.UpdatesService {
         public RegisterNewUserRequestBody Body;
         
         public RegisterNewUserRequest() {
-        }
-        
-        public RegisterNewUserRequest(RegisterNewUserRequestBody Body) {
-            this.Body = Body;
         }
     }
     
@@ -1230,12 +853,6 @@ namespace PrideVex.UpdatesService {
         
         public RegisterNewUserRequestBody() {
         }
-        
-        public RegisterNewUserRequestBody(string appXML, UserDetails userDetails, string product) {
-            this.appXML = appXML;
-            this.userDetails = userDetails;
-            this.product = product;
-        }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1246,13 +863,6 @@ namespace PrideVex.UpdatesService {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="RegisterNewUserResponse", Namespace="http://tempuri.org/", Order=0)]
         public RegisterNewUserResponseBody Body;
-        
-        public RegisterNewUserResponse() {
-        }
-        
-        public RegisterNewUserResponse(RegisterNewUserResponseBody Body) {
-            this.Body = Body;
-        }
     }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -1260,9 +870,6 @@ namespace PrideVex.UpdatesService {
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
     [System.Runtime.Serialization.DataContractAttribute(Namespace="http://tempuri.org/")]
     public partial class RegisterNewUserResponseBody {
-        
-        public RegisterNewUserResponseBody() {
-        }
             }
 
     /// <summary>
