@@ -251,6 +251,9 @@ namespace IxdeRix
                         locale,
                         BBUtils.GetTotalPhysicalMemory() / 1024 / 1024 / 1024);
 
+                BBLog.Info(MethodBase.GetCurrentMethod(), "Before BBStyleHelper.Init()");
+                BBStyleHelper.Init();
+
                 bool ciman;
                 // Runs before any settings are loaded, so a broken install shuts down without
                 // touching them. A true ciman means at least one failed file had no ".new"; false
@@ -269,9 +272,6 @@ namespace IxdeRix
                     Application.Current.Shutdown();
                     return;
                 }
-
-                BBLog.Info(MethodBase.GetCurrentMethod(), "Before BBStyleHelper.Init()");
-                BBStyleHelper.Init();
 
                 //settings config 
                 BBLog.Info(MethodBase.GetCurrentMethod(), "Before BBRecordSettings.Load()");

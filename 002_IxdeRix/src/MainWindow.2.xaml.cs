@@ -24,7 +24,6 @@ using System.Windows.Interop;
 using Timer = System.Timers.Timer;
 using static BBGamesRecorderCore.BBConst;
 using MessageBox = System.Windows.MessageBox;
-using Playlist = PelnoRo.Playlist;
 
 namespace IxdeRix
 {

@@ -159,9 +159,9 @@ namespace IxdeRix
             PelnoRo.VideoEditorCore.AddWatermark = app.fbxWeb.UserDetails.AddWatermarkEdit;
             PelnoRo.VideoEditorCore.AddWatermarkBeforeV3Mode = !app.fbxWeb.UserDetails.AddWatermark;
 
-            // Users who are not Premium and not before-V3 always have the HUD forced on, whatever
+            // Users who are not Active and not before-V3 always have the HUD forced on, whatever
             // the settings page holds.
-            if ((app.fbxWeb.UserDetails == null) || ((app.fbxWeb.UserDetails.LicenceState != BBLicenceStates.Premium) && !app.fbxWeb.UserDetails.BeforeV3User))
+            if ((app.fbxWeb.UserDetails == null) || ((app.fbxWeb.UserDetails.LicenceState != BBLicenceStates.Active) && !app.fbxWeb.UserDetails.BeforeV3User))
             {
                 app.settings.HUDShow = true;
             }

@@ -57,10 +57,10 @@ namespace IxdeRix
                 for (int indEncoder = 0; indEncoder < Enum.GetValues(typeof(BBVideoEncoder)).Length; indEncoder++)
                 {
                     BBVideoEncoder encoder = GetOrderedValueOfVideoEncoderEnumOld(indEncoder);
-                    if (encoder == BBVideoEncoder.NV || encoder == BBVideoEncoder.FBEnc)
+                    if (encoder == BBVideoEncoder.Software || encoder == BBVideoEncoder.FBv5)
                         continue;
 
-                    if (encoder == BBVideoEncoder.MF)
+                    if (encoder == BBVideoEncoder.H264EncoderMFT)
                     {
                         // The MF encoder list is enumerated once and reused in the software pass.
                         // NVEnc adapters are enumerated again on every pass.
@@ -115,14 +115,14 @@ namespace IxdeRix
                     
                     if (encoder == BBVideoEncoder.Intel && !BBVideo.CanUseIntelH264HWEnc())
                         continue;
-                    else if (encoder == BBVideoEncoder.x264vfw)
+                    else if (encoder == BBVideoEncoder.x264Encoder)
                     {
                         if (!BBVideo.CanUsex264vfwEnc())
                             continue;
                         bx264Exists = true;
                     }
 
-                    else if (encoder == BBVideoEncoder.NVEnc)
+                    else if (encoder == BBVideoEncoder.NVIDIA)
                     {
                         List<BBVideoNvEncAdapter> lNVencAdapters = BBVideo.EnumerateNvEncAdapters();
                         for (int indAdapter = 0; indAdapter < lNVencAdapters.Count; indAdapter++)
@@ -181,13 +181,13 @@ namespace IxdeRix
 
                         item.Value =  PrideVex.BBUtils.GetEnumDescription(encoder);
                         item.Hardware = isHardware;
-                        if (encoder == BBVideoEncoder.x264vfw) // the best x264 codecs
+                        if (encoder == BBVideoEncoder.x264Encoder) // the best x264 codecs
                             item.ValueAlt = Properties.Resources.x264_best_CPU_and_quality;
-                        else if (encoder == BBVideoEncoder.OpenH264) // the worst x264 coded
+                        else if (encoder == BBVideoEncoder.dXVA264Encoder) // the worst x264 coded
                             item.ValueAlt = Properties.Resources.Lower_quality_lower_CPU_usage;
                         // This is a separate if chain from the x264/OpenH264 one above. A vendor
                         // label set here replaces any earlier ValueAlt for NVEnc, Intel or AMD.
-                        if (encoder == BBVideoEncoder.NVEnc)
+                        if (encoder == BBVideoEncoder.NVIDIA)
                             item.ValueAlt = nVidiaValueAlt;
                         else if (encoder == BBVideoEncoder.Intel)
                             item.ValueAlt = intelValueAlt;
@@ -363,11 +363,11 @@ namespace IxdeRix
                 app.settings.VideoEncoder = item.Encoder;
                 // Only the field for the chosen encoder kind is overwritten. Stored MF, NVEnc and
                 // FB values for other kinds remain in settings.
-                if (item.Encoder == BBVideoEncoder.MF)
+                if (item.Encoder == BBVideoEncoder.H264EncoderMFT)
                     app.settings.VideoMSMFEncoder = item.VideoMSMFEncoder;
-                if (item.Encoder == BBVideoEncoder.NVEnc)
+                if (item.Encoder == BBVideoEncoder.NVIDIA)
                     app.settings.VideoNvEncAdapterId = item.VideoNvEncAdapterId;
-                if (item.Encoder == BBVideoEncoder.FBEnc)
+                if (item.Encoder == BBVideoEncoder.FBv5)
                 {
                     app.settings.sFBv6EncoderName = item.Value;
                     app.settings.i32FBv6EncoderType = (int)item.EncoderType;
@@ -420,10 +420,10 @@ namespace IxdeRix
                 // AMD and NVIDIA hardware paths get the high-FPS list. An MF encoder qualifies
                 // only if its name contains "amd", and an FB encoder only if its name contains
                 // "amd" or "nvidia".
-                if((vid.Encoder == BBVideoEncoder.MF && vid.Hardware && vid.VideoMSMFEncoder.ToLower().Contains("amd")) ||
-                   vid.Encoder == BBVideoEncoder.NVEnc ||
+                if((vid.Encoder == BBVideoEncoder.H264EncoderMFT && vid.Hardware && vid.VideoMSMFEncoder.ToLower().Contains("amd")) ||
+                   vid.Encoder == BBVideoEncoder.NVIDIA ||
                    vid.Encoder == BBVideoEncoder.AMD ||
-                   (vid.Encoder == BBVideoEncoder.FBEnc && vid.Hardware && (vid.Value.ToLower().Contains("amd") || vid.Value.ToLower().Contains("nvidia"))))
+                   (vid.Encoder == BBVideoEncoder.FBv5 && vid.Hardware && (vid.Value.ToLower().Contains("amd") || vid.Value.ToLower().Contains("nvidia"))))
                     bIsNGXSupportsValue = true;
             }
 

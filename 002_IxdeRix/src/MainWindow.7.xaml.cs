@@ -88,9 +88,9 @@ namespace IxdeRix
                 }
             }
 
-            // Screenshot capture carries its new recordings in the event data, so it is the only
+            // AddVideo carries its new recordings in the event data, so it is the only
             // kind allowed to continue without a target recording.
-            if (recInfo == null && e.Kind != CaptureEventKind.CaptureScreenshot)
+            if (recInfo == null && e.Kind != CaptureEventKind.AddVideo)
             {
                 BBLog.Error(MethodInfo.GetCurrentMethod(), "Exit, selected item is null");
 
@@ -271,6 +271,10 @@ namespace IxdeRix
                     }
                     break;
 
+                case CaptureEventKind.OpenFolder:
+                    BBUtils.OpenFileFolder(recInfo.Path);
+                    break;
+
                 case CaptureEventKind.UploadFacebook:
                     UploadVideoExternal(UploadVideoProvider.Facebook, recInfo, e.Data as string);
                     break;
@@ -288,11 +292,11 @@ namespace IxdeRix
                         }
                     }
                     break;
-                case CaptureEventKind.CaptureScreenshot:
+                case CaptureEventKind.AddVideo:
                     {
                         List<BBRecordingInfo> captureRecordInfos = e.Data as List<BBRecordingInfo>;
 
-                        // Each screenshot gets a generated title from its creation time before it
+                        // Each added recording gets a generated title from its creation time before it
                         // is added; the last one in the list is selected afterwards.
                         if (captureRecordInfos.Count > 0)
                         {

@@ -108,7 +108,7 @@ namespace IxdeRix
                 bool ok = dlg.ShowWithAsyncTask(DownloadX264, null);
                 if (ok)
                 {
-                    app.settings.VideoEncoder = BBVideoEncoder.VideoEncoder_MSMF;
+                    app.settings.VideoEncoder = BBVideoEncoder.H264EncoderMFT;
                     app.settings.i32FBv6EncoderType = 5;
                     app.settings.sFBv6EncoderName = "";
                     SetupVideo();

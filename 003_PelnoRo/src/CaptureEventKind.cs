@@ -22,7 +22,6 @@ namespace PelnoRo
     AddVideo,
     FullscreenSwitch,
     JoinVideoTest,
-    CaptureScreenshot,
     FullscreenToggle = FullscreenSwitch,
     MergeVideos = JoinVideoTest,
     ToggleFavorite = StarSwitch,

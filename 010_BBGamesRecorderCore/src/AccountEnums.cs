@@ -4,7 +4,6 @@ namespace BBGamesRecorderCore
   {
     FreeTier,
     Active,
-    Premium,
     Pastdue,
     Blocked
   }

@@ -39,6 +39,7 @@ namespace BBGamesRecorderCore
     {
       Path = path;
       SourcePath = sourcePath;
+      CreationTime = DateTime.Now;
     }
 
     public object Clone()

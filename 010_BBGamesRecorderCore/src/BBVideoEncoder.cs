@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace BBGamesRecorderCore
 {
   /// <summary>
-  /// Eight encoders; the other names are aliases of them. dXVA264Encoder must stay above zero,
+  /// The eight video encoders. dXVA264Encoder must stay above zero,
   /// because the settings page stores it negated.
   /// </summary>
   public enum BBVideoEncoder
@@ -23,14 +23,6 @@ namespace BBGamesRecorderCore
     [Description("x264")]
     x264Encoder,
     [Description("FBv5")]
-    FBv5,
-    NVEnc = NVIDIA,
-    OpenH264 = dXVA264Encoder,
-    NV = Software,
-    MF = H264EncoderMFT,
-    VideoEncoder_MSMF = H264EncoderMFT,
-    x264vfw = x264Encoder,
-    FBEnc = FBv5,
-    VideolanX264 = FBv5
+    FBv5
   }
 }

@@ -102,6 +102,7 @@ namespace BradeVan.Tests
       Assert.Equal(record.StatId, a.StatId);
       Assert.True(a.Starred);
       Assert.Equal(4000000, Assert.Single(a.RecordedMarkers).Time);
+      Assert.True(DateTime.Now - a.CreationTime < TimeSpan.FromMinutes(1));
       Assert.Equal(-1, loaded.files[1].Duration);
 
       loaded.Remove(@"C:\Videos\a.mp4");
