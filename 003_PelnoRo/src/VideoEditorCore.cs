@@ -184,8 +184,9 @@ namespace PelnoRo
         }
 
         /// <summary>
-        /// Turns the opened plain video into a project: creates the project, stores the engine
-        /// state in it and reopens the editor on the project. isProjectEmpty tells that the video
+        /// Turns the opened plain video into a project: creates the project with a link (or copy)
+        /// of the video in its folder, stores the engine state over that file in it and reopens
+        /// the editor on the project. isProjectEmpty tells that the video
         /// had no frames to make a project of.
         /// </summary>
         public bool UpdateEditorProject(string title, string projectsFolder, out bool isProjectEmpty)
@@ -203,7 +204,7 @@ namespace PelnoRo
 
             string projectPath;
             FBXProject project = CreateFBXProject(OutFilePath, projectsFolder, out projectPath);
-            if (project == null || !FBXEditorCore.SaveStateToFile(GetProjectStatePath(project)))
+            if (project == null || !SaveProjectSource(project, FBXEditorCore.GetFileName(), Markers.Where(m => m.ObjectId != UInt32.MaxValue).Select(m => m.Frame)))
             {
                 BBLog.Error(MethodBase.GetCurrentMethod(), "Exit with false, failed creating project");
                 return false;
@@ -217,6 +218,34 @@ namespace PelnoRo
 
             BBLog.Info(MethodBase.GetCurrentMethod(), "Exit with {0}", res);
             return res;
+        }
+
+        /// <summary>
+        /// Links (or copies) video into the project's folder and saves, as the project's state, an
+        /// engine opened on that file with markers at markerFrames, so that the project keeps its
+        /// source when its output file is deleted.
+        /// </summary>
+        private unsafe bool SaveProjectSource(FBXProject project, string video, IEnumerable<long> markerFrames)
+        {
+            string source = Path.Combine(project.RootPath, Path.GetFileName(video));
+            bool wasCopied = false;
+            fixed (char* pwcSrcFile = video, pwcDstFile = source)
+            {
+                if (!TFBXEditorCore.CreateHardLinkOrCopyFile(pwcSrcFile, pwcDstFile, &wasCopied))
+                    return false;
+            }
+            using (TFBXEditorCore editor = CreateEditor(project.EditorFolderPath))
+            {
+                if (!editor.OpenFile(source, renderer, null))
+                    return false;
+                uint id = 0;
+                foreach (long frame in markerFrames)
+                {
+                    if (!editor.InsertMarker(new TMarkerPropertiesCore() { Frame = (uint)frame }, ref id))
+                        return false;
+                }
+                return editor.SaveStateToFile(GetProjectStatePath(project));
+            }
         }
 
         /// <summary>
@@ -323,9 +352,11 @@ namespace PelnoRo
             uint count = GetVideoFramesNumber();
             if (count == 0 || time <= 0)
                 return 0;
-            if (time >= VideoDuration)
+            // Compared after rounding to the millisecond, so a time just before the end is the last frame.
+            double ms = Math.Round(time * 1000.0);
+            if (ms >= Math.Round(VideoDuration * 1000.0))
                 return count - 1;
-            return FBXEditorCore.FindVideoFrameIndexByTimeMs((ulong)Math.Round(time * 1000.0));
+            return FBXEditorCore.FindVideoFrameIndexByTimeMs((ulong)ms);
         }
 
         public TFBXVideoFrameInfo[] GetVideoFramesInfo()
@@ -415,8 +446,8 @@ namespace PelnoRo
         }
 
         /// <summary>
-        /// Keeps only start..end, writes it as a new video in savePath and stores it as a new
-        /// project in projectsFolder. The caller undoes the cut afterwards.
+        /// Keeps only start..end, writes it as a new video in savePath and makes a new project of
+        /// that video in projectsFolder. The caller undoes the cut afterwards.
         /// </summary>
         public CommandResult SaveClip(double start, double end, string savePath, string projectsFolder, out string videoPath, out string projectPath, out BBMP4Info mp4Info)
         {
@@ -435,7 +466,7 @@ namespace PelnoRo
             {
                 FBXProject project = CreateFBXProject(videoPath, projectsFolder, out projectPath);
                 mp4Info = BBMP4Info.GetInfo(videoPath);
-                if (project == null || !FBXEditorCore.SaveStateToFile(GetProjectStatePath(project)) || mp4Info == null)
+                if (project == null || !SaveProjectSource(project, videoPath, new long[0]) || mp4Info == null)
                     res = CommandResult.Failed;
             }
 
@@ -564,33 +595,10 @@ namespace PelnoRo
             bool exportWatermark = NeedWatermark() && !AddWatermarkBeforeV3Mode;
             if (exportWatermark)
                 AddExportWatermark();
-            bool res = WriteMovie(path, width == 0 ? VideoWidth : width, height == 0 ? VideoHeight : height, (uint)(fps == 0 ? VideoFPS : fps), quality, gif, loop);
+            bool res = FBXEditorCore.Export(path, width == 0 ? VideoWidth : width, height == 0 ? VideoHeight : height, (uint)(fps == 0 ? VideoFPS : fps), quality, gif, loop);
             if (exportWatermark)
                 DeleteExportWatermark();
             return res ? CommandResult.Success : CommandResult.Failed;
-        }
-
-        /// <summary>
-        /// The engine interface (TFBXEditorCore) has no encoder entry point, and its stand-in
-        /// renders nothing: the file is written from the source movie the engine holds.
-        /// </summary>
-        private bool WriteMovie(string path, uint width, uint height, uint fps, int quality, bool gif, bool loop)
-        {
-            BBLog.Info(MethodBase.GetCurrentMethod(), "Enter, {0}, {1}x{2}, {3} fps, quality {4}, gif {5}, loop {6}", path, width, height, fps, quality, gif, loop);
-            bool res = false;
-            try
-            {
-                string source = FBXEditorCore.GetFileName();
-                if (!PrideVex.BBUtils.PathsEqual(Path.GetFullPath(source), Path.GetFullPath(path)))
-                    File.Copy(source, path, true);
-                res = true;
-            }
-            catch (Exception e)
-            {
-                BBLog.Exception(MethodBase.GetCurrentMethod(), e);
-            }
-            BBLog.Info(MethodBase.GetCurrentMethod(), "Exit with {0}", res);
-            return res;
         }
 
         #endregion

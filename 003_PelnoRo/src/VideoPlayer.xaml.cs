@@ -389,7 +389,7 @@ namespace PelnoRo
 
         private void slPosition_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            if (!updatingPosition && !IsPlaying)
+            if (!updatingPosition)
                 Seek(e.NewValue);
         }
 

@@ -120,6 +120,33 @@ namespace FBXPlayerCore
         }
 
         /// <summary>
+        /// renders the edited movie with its objects and encodes it to a file
+        /// </summary>
+        /// <param name="strFileName">the output file</param>
+        /// <param name="ui32Width">output width</param>
+        /// <param name="ui32Height">output height</param>
+        /// <param name="ui32Fps">output frame rate</param>
+        /// <param name="i32Quality">encoder quality</param>
+        /// <param name="bGif">true to write an animated GIF instead of an MP4</param>
+        /// <param name="bLoop">the GIF loops</param>
+        /// <returns>true on success</returns>
+        [return: MarshalAsAttribute(UnmanagedType.U1)]
+        public unsafe bool Export(String strFileName, UInt32 ui32Width, UInt32 ui32Height, UInt32 ui32Fps, Int32 i32Quality, bool bGif, bool bLoop)
+        {
+            BBLogLibraryCore.BBLog.Info(MethodBase.GetCurrentMethod(), "Enter {0}, {1}x{2}, {3} fps, quality {4}, gif {5}, loop {6}", strFileName, ui32Width, ui32Height, ui32Fps, i32Quality, bGif, bLoop);
+
+            bool status;
+            fixed (char* pwcFileName = strFileName)
+            {
+                status = TFBXEditorCore_Export(pFBXEditorBase, pwcFileName, ui32Width, ui32Height, ui32Fps, i32Quality, bGif, bLoop);
+            }
+
+            BBLogLibraryCore.BBLog.Info(MethodBase.GetCurrentMethod(), "Exit with {0}", status);
+
+            return status;
+        }
+
+        /// <summary>
         /// audio format of the edited movie, the format inserted audio tracks are converted to
         /// </summary>
         /// <returns>the audio format, null when the movie has no audio</returns>

@@ -5,7 +5,8 @@
 // tkhd, the audio format and audio frame count from the sound track's stsd and stts. The engine keeps
 // the frame list, the frame times and effects and the inserted object records in memory, applies
 // crop/delete/repeat/freeze to its frame list and saves/restores that state to a file. It decodes,
-// renders and encodes nothing; playback only steps through the frame times and calls the callbacks.
+// renders and encodes nothing; playback only steps through the frame times and calls the callbacks,
+// and an export (TFBXEditorCore_Export) writes a copy of the source movie it holds.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -276,6 +277,31 @@ namespace FBXPlayerCore
         private static unsafe bool TFBXEditorCore_MultiExportFinish(TFBXEditorBase* p)
         {
             Retime(E(p));
+            return true;
+        }
+
+        /// <summary>
+        /// Renders and encodes nothing: the output file is written as a copy of the first source
+        /// movie. An output that is a hard link of the source is replaced, not written through.
+        /// </summary>
+        private static unsafe bool TFBXEditorCore_Export(TFBXEditorBase* p, char* pwcFileName, uint ui32Width, uint ui32Height, uint ui32Fps, int i32Quality, bool bGif, bool bLoop)
+        {
+            TFBXEditorEngine e = E(p);
+            string strFileName = new string(pwcFileName);
+            if (e.Sources.Count == 0)
+                return false;
+            try
+            {
+                if (!string.Equals(Path.GetFullPath(e.Sources[0]), Path.GetFullPath(strFileName), StringComparison.OrdinalIgnoreCase))
+                {
+                    File.Delete(strFileName);
+                    File.Copy(e.Sources[0], strFileName);
+                }
+            }
+            catch (IOException)
+            {
+                return false;
+            }
             return true;
         }
 

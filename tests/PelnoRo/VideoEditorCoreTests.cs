@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using FBXPlayerCore;
 using NAudio.Wave;
 using PelnoRo;
@@ -12,20 +10,35 @@ namespace BradeVan.Tests
 {
     /// <summary>
     /// The editor core of 003 over the engine stand-in, on a small MP4 made here (headers only:
-    /// 30 video frames at 30 fps, 320x240, and a 2-channel 16-bit 48 kHz sound track).
+    /// 30 video frames at 25 fps, 640x360, and a 2-channel 16-bit 48 kHz sound track).
     /// </summary>
     public class VideoEditorCoreTests : IDisposable
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "pelnoro-tests-" + Guid.NewGuid().ToString("N"));
+        readonly string folder = Mp4Headers.NewFolder();
         readonly string moviePath;
         readonly VideoEditorCore editor = new VideoEditorCore();
 
         public VideoEditorCoreTests()
         {
-            Directory.CreateDirectory(folder);
-            moviePath = Path.Combine(folder, "movie.mp4");
-            File.WriteAllBytes(moviePath, MakeMp4(30, 30000, 1000));
+            moviePath = Mp4Headers.Write(folder, 30, 40);
             Assert.True(editor.OpenVideo(moviePath, null, false, null, TVideoRenderersCore.Auto));
+        }
+
+        /// <summary>
+        /// Opens the movie as a project whose source already lies in its folder, as UpdateEditorProject
+        /// leaves it (the hard link it makes there is a Win32 call).
+        /// </summary>
+        string OpenAsProject()
+        {
+            string projectPath;
+            FBXProject project = VideoEditorCore.CreateFBXProject(moviePath, Path.Combine(folder, "projects"), out projectPath);
+            using (TFBXEditorCore engine = new TFBXEditorCore(project.EditorFolderPath + Path.DirectorySeparatorChar))
+            {
+                Assert.True(engine.OpenFile(Mp4Headers.Write(project.RootPath, 30, 40), TVideoRenderersCore.Auto, null));
+                Assert.True(engine.SaveStateToFile(Path.Combine(project.EditorFolderPath, TFBXUndoRedoManager.FinalStateFileName)));
+            }
+            Assert.True(editor.OpenVideo(moviePath, projectPath, false, null, TVideoRenderersCore.Auto));
+            return projectPath;
         }
 
         public void Dispose()
@@ -68,8 +81,7 @@ namespace BradeVan.Tests
         [Fact]
         public void SlowMotion_IsUndoneAndRedoneThroughTheProjectHistory()
         {
-            bool isProjectEmpty;
-            Assert.True(editor.UpdateEditorProject("Slow-mo", Path.Combine(folder, "projects"), out isProjectEmpty));
+            OpenAsProject();
             Assert.True(editor.IsFBXProject);
             Assert.NotNull(editor.undoRedoManager);
             Assert.Equal(30u, editor.GetVideoFramesNumber());
@@ -78,7 +90,7 @@ namespace BradeVan.Tests
             Assert.True(editor.undoRedoManager.CreateUndoRedoStep("Slow-mo", new TFBXEditorParams(), TUndoRedoOperations.Create));
             Assert.Equal(CommandResult.Success, editor.ChangeSpeed(null, 0, editor.GetVideoFrameTime(9), 2.0));
             Assert.Equal(40u, editor.GetVideoFramesNumber());
-            Assert.Equal(40.0 / 30.0, editor.VideoDuration, 2);
+            Assert.Equal(40 * 0.04, editor.VideoDuration, 2);
 
             // As VideoEditor.UndoRedoStep(undo, createRedo).
             TFBXEditorParams prm = new TFBXEditorParams();
@@ -91,16 +103,6 @@ namespace BradeVan.Tests
         }
 
         [Fact]
-        public void ProjectConversion_KeepsThePlayerVolume()
-        {
-            // The first edit of a plain video reopens the engine on the new project.
-            editor.FBXEditorCore.MasterVolume = 0.25;
-            bool isProjectEmpty;
-            Assert.True(editor.UpdateEditorProject("Volume", Path.Combine(folder, "projects"), out isProjectEmpty));
-            Assert.Equal(0.25, editor.FBXEditorCore.MasterVolume, 3);
-        }
-
-        [Fact]
         public void Timelapse_KeepsEveryNthFrameOfTheRange()
         {
             Assert.Equal(CommandResult.Success, editor.ChangeSpeed(null, 0, editor.GetVideoFrameTime(9), 1.0 / 2.0));
@@ -108,16 +110,17 @@ namespace BradeVan.Tests
         }
 
         [Fact]
-        public void ProjectIsReopenedWithItsEdits()
+        public void ProjectIsReopenedWithItsEditsAfterItsOutputIsDeleted()
         {
-            bool isProjectEmpty;
-            Assert.True(editor.UpdateEditorProject("Freeze", Path.Combine(folder, "projects"), out isProjectEmpty));
+            string projectPath = OpenAsProject();
             Assert.Equal(CommandResult.Success, editor.Freeze(0.5, 1.0));
             Assert.Equal(CommandResult.Success, editor.AddMarker(0.2));
             Assert.True(editor.undoRedoManager.SaveFinalState(String.Empty));
-            string projectPath = editor.fbxProject.ProjectPath;
             uint frames = editor.GetVideoFramesNumber();
-            Assert.Equal(60u, frames);
+            Assert.Equal(55u, frames);
+            editor.CloseVideo();
+            // As VideoEditor.CloseVideo with edits not yet exported.
+            File.Delete(moviePath);
 
             using (VideoEditorCore other = new VideoEditorCore())
             {
@@ -125,8 +128,19 @@ namespace BradeVan.Tests
                 Assert.Equal(moviePath, other.OutFilePath);
                 Assert.Equal(frames, other.GetVideoFramesNumber());
                 Assert.Single(other.Markers);
-                Assert.Equal(editor.GetVideoFrameByTime(0.2), (uint)other.Markers[0].Frame);
+                Assert.Equal(other.GetVideoFrameByTime(0.2), (uint)other.Markers[0].Frame);
+                string path = moviePath;
+                Assert.Equal(CommandResult.Success, other.UpdateSourceVideo(ref path, "", 0, 1));
+                Assert.True(File.Exists(moviePath));
             }
+        }
+
+        [Fact]
+        public void GetVideoFrameByTime_JustBeforeTheEndIsTheLastFrame()
+        {
+            Assert.Equal(1.2, editor.VideoDuration, 3);
+            Assert.Equal(29u, editor.GetVideoFrameByTime(1.1997));
+            Assert.Equal(28u, editor.GetVideoFrameByTime(1.159));
         }
 
         [Fact]
@@ -151,54 +165,6 @@ namespace BradeVan.Tests
                 Assert.False(other.OpenVideo(bad, null, false, null, TVideoRenderersCore.Auto));
                 Assert.False(other.IsOpened);
             }
-        }
-
-        /// <summary>
-        /// An MP4 with a moov box only: a video track of frames samples of delta ticks at
-        /// timescale, and a sound track with the sample entry the engine reads the format from.
-        /// </summary>
-        static byte[] MakeMp4(int frames, uint timescale, uint delta)
-        {
-            byte[] video = Box("trak",
-                FullBox("tkhd", new byte[72], Be(320u << 16), Be(240u << 16)),
-                Box("mdia",
-                    FullBox("mdhd", new byte[8], Be(timescale), Be(0u), new byte[4]),
-                    FullBox("hdlr", new byte[4], Ascii("vide"), new byte[12]),
-                    Box("minf", Box("stbl", FullBox("stts", Be(1u), Be((uint)frames), Be(delta))))));
-            byte[] entry = Box("mp4a", new byte[6], Be16(1), new byte[8], Be16(2), Be16(16), new byte[4], Be(48000u << 16));
-            byte[] sound = Box("trak",
-                FullBox("tkhd", new byte[72], Be(0u), Be(0u)),
-                Box("mdia",
-                    FullBox("mdhd", new byte[8], Be(48000u), Be(0u), new byte[4]),
-                    FullBox("hdlr", new byte[4], Ascii("soun"), new byte[12]),
-                    Box("minf", Box("stbl", FullBox("stsd", Be(1u), entry), FullBox("stts", Be(1u), Be(10u), Be(1024u))))));
-            return Concat(Box("ftyp", Ascii("isom"), Be(0u)), Box("moov", video, sound));
-        }
-
-        static byte[] Box(string type, params byte[][] content)
-        {
-            byte[] body = Concat(content);
-            return Concat(Be((uint)body.Length + 8), Ascii(type), body);
-        }
-
-        static byte[] FullBox(string type, params byte[][] content)
-        {
-            byte[][] all = new byte[content.Length + 1][];
-            all[0] = new byte[4]; // version 0, no flags
-            Array.Copy(content, 0, all, 1, content.Length);
-            return Box(type, all);
-        }
-
-        static byte[] Be(uint v) { return new byte[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }; }
-        static byte[] Be16(int v) { return new byte[] { (byte)(v >> 8), (byte)v }; }
-        static byte[] Ascii(string s) { return Encoding.ASCII.GetBytes(s); }
-
-        static byte[] Concat(params byte[][] parts)
-        {
-            List<byte> all = new List<byte>();
-            foreach (byte[] p in parts)
-                all.AddRange(p);
-            return all.ToArray();
         }
     }
 }
