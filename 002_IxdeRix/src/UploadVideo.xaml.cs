@@ -32,14 +32,14 @@ namespace IxdeRix
 			switch (Provider)
 			{
 				case UploadVideoProvider.Facebook:
-					Privacy = VideoPrivacy.Everyone;
+					Privacy = VideoPrivacy.EVERYONE;
 					break;
 				case UploadVideoProvider.YouTube:
 				case UploadVideoProvider.Twitch:
 					Privacy = VideoPrivacy.Unlisted;
 					break;
 				default:
-					Privacy = VideoPrivacy.None;
+					Privacy = VideoPrivacy.Unassigned;
 					break;
 			}
 			UploadVideo uploadVideo = new UploadVideo();
@@ -73,13 +73,13 @@ namespace IxdeRix
 						switch (uploadVideo.cbxPrivacyFacebook.SelectedIndex)
 						{
 							case 1:
-								Privacy = VideoPrivacy.Friends;
+								Privacy = VideoPrivacy.ALL_FRIENDS;
 								break;
 							case 2:
-								Privacy = VideoPrivacy.OnlyMe;
+								Privacy = VideoPrivacy.SELF;
 								break;
 							default:
-								Privacy = VideoPrivacy.Everyone;
+								Privacy = VideoPrivacy.EVERYONE;
 								break;
 						}
 						break;

@@ -103,10 +103,6 @@ namespace PrideVex
         Unlisted,
         Public,
         Private,
-        None = Unassigned,
-        Everyone = EVERYONE,
-        Friends = ALL_FRIENDS,
-        OnlyMe = SELF,
     }
 
     public enum VideoSessionError

@@ -1,3 +1,4 @@
+using BBGamesRecorderCore;
 using BBLogLibraryCore;
 using System;
 using System.IO;
@@ -9,7 +10,7 @@ namespace PrideVex
 {
     /// <summary>
     /// Settings of the main window shared across sessions, stored as XML (XmlSerializer) in
-    /// PrideVexSettings.xml under ApplicationData\company\product of the running program.
+    /// PrideVexSettings.xml in the program's settings folder (BBSettings.GetPath).
     /// </summary>
     public class PrideVexSettings
     {
@@ -48,10 +49,7 @@ namespace PrideVex
 
         private static string GetPath()
         {
-            Assembly assembly = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
-            string company = ((AssemblyCompanyAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyCompanyAttribute)))?.Company ?? "";
-            string product = ((AssemblyProductAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyProductAttribute)))?.Product ?? "";
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), company, product, FileName);
+            return BBSettings.GetPath(FileName);
         }
 
         /// <summary>

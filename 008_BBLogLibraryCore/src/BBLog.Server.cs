@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -45,11 +46,12 @@ namespace BBLogLibraryCore
     }
 
     /// <summary>
-    /// Makes this process the log server that the clients find with GetServer.
+    /// Makes this process the log server that the clients find with GetServer; the file holds its
+    /// id and start time, and StopReadMessages removes it.
     /// </summary>
     public static void SetServer()
     {
-      File.WriteAllText(Path.Combine(BusPath, ServerFileName), ProcessId.ToString());
+      File.WriteAllText(Path.Combine(BusPath, ServerFileName), ProcessId + " " + Process.GetCurrentProcess().StartTime.Ticks);
     }
 
     /// <summary>
@@ -58,8 +60,10 @@ namespace BBLogLibraryCore
     public static int GetServer()
     {
       int pid;
+      long startTicks;
       var file = Path.Combine(BusPath, ServerFileName);
-      if (!File.Exists(file) || !int.TryParse(File.ReadAllText(file).Trim(), out pid) || !IsAlive(pid))
+      var fields = File.Exists(file) ? File.ReadAllText(file).Split(' ') : new string[0];
+      if (fields.Length != 2 || !int.TryParse(fields[0], out pid) || !long.TryParse(fields[1], out startTicks) || !IsAlive(pid, startTicks))
       {
         return 0;
       }
@@ -182,7 +186,8 @@ namespace BBLogLibraryCore
     }
 
     /// <summary>
-    /// Stops reading and writes the lines that are left into the session.
+    /// Stops reading and writes the lines that are left into the session. The log server also
+    /// removes its pid file.
     /// </summary>
     public static void StopReadMessages()
     {
@@ -190,6 +195,10 @@ namespace BBLogLibraryCore
       readThread?.Join(5000);
       readThread = null;
       ReadLines();
+      if (GetServer() == ProcessId)
+      {
+        File.Delete(Path.Combine(BusPath, ServerFileName));
+      }
     }
 
     /// <summary>
@@ -216,17 +225,26 @@ namespace BBLogLibraryCore
       return chosen.Select(s => new BBLogSession { path = s.Folder.FullName }).ToArray();
     }
 
-    private static bool IsAlive(int pid)
+    /// <summary>
+    /// Whether the process runs; with startTicks, also whether it started then (within a second),
+    /// so that a later process given the same id is not taken for it.
+    /// </summary>
+    private static bool IsAlive(int pid, long startTicks = 0)
     {
       try
       {
-        return !Process.GetProcessById(pid).HasExited;
+        var process = Process.GetProcessById(pid);
+        return !process.HasExited && (startTicks == 0 || Math.Abs(process.StartTime.Ticks - startTicks) < TimeSpan.TicksPerSecond);
       }
       catch (ArgumentException)
       {
         return false;
       }
       catch (InvalidOperationException)
+      {
+        return false;
+      }
+      catch (Win32Exception)
       {
         return false;
       }

@@ -39,7 +39,16 @@ namespace XamlAnimatedGif
             if (stream == null)
                 return;
 
-            var decoder = new GifBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
+            GifBitmapDecoder decoder;
+            try
+            {
+                decoder = new GifBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
+            }
+            catch (Exception)
+            {
+                // Not a GIF: like the library, the image stays empty.
+                return;
+            }
             if (decoder.Frames.Count == 0)
                 return;
             if (decoder.Frames.Count == 1)

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -94,6 +95,20 @@ namespace BradeVan.Tests
 
       Assert.Contains("kept " + marker, text);
       Assert.DoesNotContain("dropped " + marker, text);
+    }
+
+    [Fact]
+    public void StalePidFileOfAnEndedServerDoesNotStopStartLogger()
+    {
+      // The ended server's id now belongs to another process (this one), started at another time.
+      var pidFile = Path.Combine(Path.GetTempPath(), "BBLogLibraryCore", "server.pid");
+      File.WriteAllText(pidFile, Process.GetCurrentProcess().Id + " " + new DateTime(2000, 1, 1).Ticks);
+
+      // The server exe is missing here, so the start shows as the failure it logs.
+      BBLog.StartLogger("missing-" + Guid.NewGuid().ToString("N") + ".exe");
+
+      Assert.Contains("BBLog.StartLogger: ", WaitForSessionText("BBLog.StartLogger: "));
+      File.Delete(pidFile);
     }
 
     [Fact]

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
@@ -45,6 +46,11 @@ namespace BradeVan.Tests
         class LocalGoogleClient : GoogleClient
         {
             public LocalGoogleClient(string url) { httpClient.BaseAddress = new Uri(url); }
+        }
+
+        class LocalFacebookClient : FacebookClient
+        {
+            public LocalFacebookClient(string url) { httpClient.BaseAddress = new Uri(url); }
         }
 
         class TextFactory : WebSocketDataFactory
@@ -147,10 +153,21 @@ namespace BradeVan.Tests
 
                 Assert.True(client.UploadVideo(path, "My title", "About", VideoPrivacy.Unlisted, out string resultUrl));
 
-                Assert.Equal("vid42", resultUrl);
+                Assert.Equal("https://www.youtube.com/watch?v=vid42", resultUrl);
                 Assert.Contains("\"privacyStatus\":\"unlisted\"", server.Requests[0].Body);
                 Assert.Equal("Bearer token1", server.Requests[0].Authorization);
                 Assert.Equal(File.ReadAllBytes(path), server.Requests[1].RawBody);
+            }
+
+            using (var fbServer = new PrideVexLocalServer(r => Json(
+                r.Query.Contains("upload_phase=start") ? "{\"video_id\":\"fb9\",\"upload_session_id\":\"s1\",\"start_offset\":0,\"end_offset\":1000}" :
+                r.Query.Contains("upload_phase=transfer") ? "{\"start_offset\":1000,\"end_offset\":1000}" : "{\"success\":true}")))
+            using (var fbClient = new LocalFacebookClient(fbServer.Url))
+            {
+                Assert.True(fbClient.UploadVideo(path, "t", "d", VideoPrivacy.SELF, out string fbUrl));
+
+                Assert.Equal("https://www.facebook.com/watch/?v=fb9", fbUrl);
+                Assert.Contains("privacy={\"value\":\"SELF\"}", Uri.UnescapeDataString(fbServer.Requests.Last().Query));
             }
         }
 
@@ -181,7 +198,7 @@ namespace BradeVan.Tests
                 Assert.True(client.UploadVideo(path, "t", "d", VideoPrivacy.Private, out string resultUrl));
 
                 Assert.Equal(1, asked);
-                Assert.Equal("vid7", resultUrl);
+                Assert.Equal("https://www.youtube.com/watch?v=vid7", resultUrl);
             }
         }
 
@@ -363,7 +380,8 @@ namespace BradeVan.Tests
             Assert.True(server.Start());
             try
             {
-                var request = (HttpWebRequest)WebRequest.Create("http://localhost:80/flashback/");
+                var listener = (HttpListener)typeof(WebSocketServer).GetField("httpListener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+                var request = (HttpWebRequest)WebRequest.Create(listener.Prefixes.Single());
                 var ex = Assert.Throws<WebException>(() => request.GetResponse());
                 Assert.Equal(HttpStatusCode.BadRequest, ((HttpWebResponse)ex.Response).StatusCode);
                 Assert.False(server.SendDataAsync("nobody").Result);

@@ -84,6 +84,7 @@ namespace PrideVex.Social
                 // a value the service accepts.
                 dynamic requestResult = Post<dynamic>("me/videos", null, String.Format("access_token={0}&upload_phase=finish&upload_session_id={1}&title={2}&description={3}&privacy={{\"value\":\"{4}\"}}&content_category=VIDEO_GAMING", accessToken, session.SessionData, title, description, privacy));
                 BBLog.Info(MethodBase.GetCurrentMethod(), "Success");
+                session.VideoId = "https://www.facebook.com/watch/?v=" + session.VideoId;
                 // An exception here, including a missing success field, is reported as a
                 // connection error.
                 return (bool)requestResult.success;

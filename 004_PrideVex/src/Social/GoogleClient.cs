@@ -457,8 +457,9 @@ namespace PrideVex.Social
 
         public override bool FinishVideoUpload(VideoUploadSession session, string title, string description, VideoPrivacy privacy, out bool connectionError)
         {
-            // YouTube metadata is set on init, nothing needs to be done
+            // YouTube metadata is set on init; only the video id becomes its watch address
             connectionError = false;
+            session.VideoId = "https://www.youtube.com/watch?v=" + session.VideoId;
             return true;
         }
 

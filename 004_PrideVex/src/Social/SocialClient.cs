@@ -145,7 +145,7 @@ namespace PrideVex.Social
 
         /// <summary>
         /// Runs a whole upload: init, the chunk loop, then finish. resultUrl gets the session's
-        /// VideoId after finish (the id, or the link where the service gives one). A failed
+        /// VideoId after finish, which each client's finish makes the video's address. A failed
         /// connection is thrown as a WebException with status ConnectFailure.
         /// </summary>
         public bool UploadVideo(string path, string title, string description, VideoPrivacy privacy, out string resultUrl)
