@@ -8,8 +8,8 @@ namespace PelnoRo
 {
     /// <summary>
     /// An editor project: a folder under the projects folder that holds the project file
-    /// (*.fbxprj, XML) and the editor engine's folder. The project file stores the path of the
-    /// output video the project renders to.
+    /// (*.fbxprj, XML), a link to (or copy of) its source video and the editor engine's folder.
+    /// The project file stores the path of the output video the project renders to.
     /// </summary>
     public class FBXProject
     {

@@ -319,7 +319,8 @@ namespace BradeVan.Tests
                 Assert.Contains("line1<br/>line2", req.Body);
                 Assert.Contains("filename=report.zip", req.Body);
                 Assert.True(Contains(req.RawBody, zipBytes));
-                Assert.False(File.Exists(zip));
+                // The file is deleted after the completion event is raised.
+                Assert.True(SpinWait.SpinUntil(() => !File.Exists(zip), 5000));
             }
         }
 
