@@ -206,7 +206,7 @@ namespace BBCustomControls
         }
         protected void SetHotKeyText()
         {
-            base.Text = Value.ToString();
+            base.Text = Value == null ? "" : Value.ToString();
         }
 
         [System.ComponentModel.Category("Miscellaneous")]
