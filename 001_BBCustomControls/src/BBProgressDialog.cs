@@ -315,6 +315,12 @@ namespace BBCustomControls
 
         public void SetText(string text)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(new Action(() => SetText(text)));
+                return;
+            }
+
             if (Options.TextUnderProgress)
             {
                 if (lblCaptionBottom != null)
