@@ -196,7 +196,15 @@ namespace BBCustomControls
 			this.Selection = (int)(sender as Button).Tag;
 			// Setting DialogResult closes the window. It is only valid for a window opened with
 			// ShowDialog.
-			this.DialogResult = true;
+			// A window opened with Show is closed directly instead.
+			try
+			{
+				this.DialogResult = true;
+			}
+			catch (InvalidOperationException)
+			{
+				Close();
+			}
 		}
 
 		/// <summary>
