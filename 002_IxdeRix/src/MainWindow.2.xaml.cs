@@ -68,8 +68,8 @@ namespace IxdeRix
     ~MainWindow()
     {
       BBLog.Info(MethodBase.GetCurrentMethod(), "Enter");
-      // save settings, stop tray icon
-      DoOnWindowClose();
+      // save settings, stop tray icon (on the UI thread that owns the controls)
+      Dispatcher.BeginInvoke((Action)(() => DoOnWindowClose()));
       BBLog.Info(MethodBase.GetCurrentMethod(), "Exit");
     }
 
