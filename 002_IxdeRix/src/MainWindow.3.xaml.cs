@@ -156,8 +156,11 @@ namespace IxdeRix
                 return;
             }
 
-            PelnoRo.VideoEditorCore.AddWatermark = app.fbxWeb.UserDetails.AddWatermarkEdit;
-            PelnoRo.VideoEditorCore.AddWatermarkBeforeV3Mode = !app.fbxWeb.UserDetails.AddWatermark;
+            if (app.fbxWeb.UserDetails != null)
+            {
+                PelnoRo.VideoEditorCore.AddWatermark = app.fbxWeb.UserDetails.AddWatermarkEdit;
+                PelnoRo.VideoEditorCore.AddWatermarkBeforeV3Mode = !app.fbxWeb.UserDetails.AddWatermark;
+            }
 
             // Users who are not Active and not before-V3 always have the HUD forced on, whatever
             // the settings page holds.
