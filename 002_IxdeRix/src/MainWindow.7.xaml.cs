@@ -99,7 +99,7 @@ namespace IxdeRix
 
             // True when the list selection is the recording being acted on; Remove uses it to
             // decide whether to move or restore the selection.
-            bool isItemSelected = videoList.SelectedItem != null && (videoList.SelectedItem as BBRecording).Path == recInfo.Path;
+            bool isItemSelected = recInfo != null && videoList.SelectedItem != null && (videoList.SelectedItem as BBRecording).Path == recInfo.Path;
 
             switch (e.Kind)
             {
