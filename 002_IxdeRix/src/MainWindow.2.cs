@@ -637,6 +637,9 @@ namespace IxdeRix
 
         private void udPanelOpacity_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (!udPanelOpacity.Value.HasValue)
+                return;
+
             // The control gives a percentage; 50 becomes 0.5 opacity.
             PanelOpacity = udPanelOpacity.Value.Value / 100;
 

@@ -642,10 +642,13 @@ namespace IxdeRix
 
         private void udChromeTopMargin_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // Value is nullable; this reads it directly with .Value.
-            app.settings.ChromeHookMargin.Top = udChromeTopMargin.Value.Value;
+            // Value is nullable; a cleared field leaves the setting as it is.
+            if (udChromeTopMargin.Value.HasValue)
+            {
+                app.settings.ChromeHookMargin.Top = udChromeTopMargin.Value.Value;
 
-            OnSettingChanged();
+                OnSettingChanged();
+            }
         }
 
 

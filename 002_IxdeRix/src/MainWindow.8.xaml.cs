@@ -64,15 +64,21 @@ namespace IxdeRix
 
         private void udRTMPStreamDelay_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            app.settings.ui64RTMPPrebufferStreamMs = (UInt64)(udRTMPStreamDelay.Value * 1000);
-            OnSettingChanged();
+            if (udRTMPStreamDelay.Value.HasValue)
+            {
+                app.settings.ui64RTMPPrebufferStreamMs = (UInt64)(udRTMPStreamDelay.Value * 1000);
+                OnSettingChanged();
+            }
         }
 
 
         private void udRTMPOutputBitrateLimitKbps_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            app.settings.ui32RTMPOutputBitrateLimitKbps = (UInt32)udRTMPOutputBitrateLimitKbps.Value.Value;
-            OnSettingChanged();
+            if (udRTMPOutputBitrateLimitKbps.Value.HasValue)
+            {
+                app.settings.ui32RTMPOutputBitrateLimitKbps = (UInt32)udRTMPOutputBitrateLimitKbps.Value.Value;
+                OnSettingChanged();
+            }
         }
 
 

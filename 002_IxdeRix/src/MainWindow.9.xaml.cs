@@ -61,8 +61,10 @@ namespace IxdeRix{
       BBLog.Info(MethodInfo.GetCurrentMethod(), "Enter");
       // Converts megabytes to bytes; the cast comes before the multiplications so they run in
       // Int64, e.g. 2048 becomes 2,147,483,648.
-      app.settings.KeepSpaceOnDisk = (Int64)udKeepSpaceOnDisk.Value.Value * 1024 * 1024;
-      OnSettingChanged();
+      if (udKeepSpaceOnDisk.Value.HasValue) {
+        app.settings.KeepSpaceOnDisk = (Int64)udKeepSpaceOnDisk.Value.Value * 1024 * 1024;
+        OnSettingChanged();
+      }
       BBLog.Info(MethodInfo.GetCurrentMethod(), "Exit");
     }
 

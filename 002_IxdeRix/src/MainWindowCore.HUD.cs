@@ -65,10 +65,12 @@ namespace IxdeRix
         private void edtHUDInset_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             BBLog.Info(MethodBase.GetCurrentMethod(), "Enter");
-            // The up-down value is nullable; this expects it to hold a value and truncates it to
-            // an int.
-            app.settings.HUDInset = (int)edtHUDInset.Value.Value;
-            OnSettingChanged();
+            // The up-down value is nullable; when it holds a value it is truncated to an int.
+            if (edtHUDInset.Value.HasValue)
+            {
+                app.settings.HUDInset = (int)edtHUDInset.Value.Value;
+                OnSettingChanged();
+            }
             BBLog.Info(MethodBase.GetCurrentMethod(), "Exit");
         }
 

@@ -379,8 +379,11 @@ namespace IxdeRix
         private void udSeconds_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             BBLog.Info(MethodBase.GetCurrentMethod(), "Enter");
-            app.settings.SaveLastSeconds = (int)udSeconds.Value.Value;
-            OnSettingChanged();
+            if (udSeconds.Value.HasValue)
+            {
+                app.settings.SaveLastSeconds = (int)udSeconds.Value.Value;
+                OnSettingChanged();
+            }
             BBLog.Info(MethodBase.GetCurrentMethod(), "Exit");
         }
 
