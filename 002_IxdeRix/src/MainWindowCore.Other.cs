@@ -75,7 +75,7 @@ namespace IxdeRix
                 {
                     // The run stops at the first entry with a different SourcePath, so only
                     // adjacent siblings are grouped.
-                    if(!recordsList.files[i].SourcePath.Equals(sourcePath))
+                    if(!sourcePath.Equals(recordsList.files[i].SourcePath))
                     {
                         break;
                     }
