@@ -20,8 +20,8 @@ namespace PelnoRo
     public partial class DialogAddImage : Syncfusion.Windows.Shared.ChromelessWindow
     {
         /// <summary>
-        /// One source per dialog, created in the constructor and never replaced; Cancel trips it to
-        /// stop a running web download.
+        /// One source per dialog, created in the constructor and never replaced; Cancel or closing
+        /// the window trips it to stop a running web download.
         /// </summary>
         CancellationTokenSource cancelToken;
         string loadedFileName;
@@ -119,6 +119,9 @@ namespace PelnoRo
 
         private void ChromelessWindow_Closed(object sender, EventArgs e)
         {
+            // Stop a running web download, if any
+            cancelToken.Cancel();
+
             // При ОК файл будет использован, тут нужно просто чистить временные файлы
             if (DialogResult == false)
             {
@@ -333,6 +336,11 @@ namespace PelnoRo
 								{
 									// Отображение сообщения о неудачной загрузке
 									lblWebStatus.Text = Properties.Resources.Image_not_found;
+								}
+								else if (cancelToken.IsCancellationRequested)
+								{
+									// The window is already closed, so the downloaded file is not needed
+									File.Delete(task.Result);
 								}
 								else
 								{
