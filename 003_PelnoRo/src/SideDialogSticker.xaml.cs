@@ -63,10 +63,10 @@ namespace PelnoRo
         /// </summary>
         public void UpdateSoundList(List<string> list, List<string> customList)
         {
-            // UpdateSoundList does not clear ComboHasCustomSound, so calling it while a custom
-            // item is present leaves the flag set and the next SetControl removes a list item
-            // instead.
+            // Clearing the items also drops any custom item, so ComboHasCustomSound is reset with
+            // them.
             cbxPlaySound.Items.Clear();
+            ComboHasCustomSound = false;
             foreach (string s in list)
                 cbxPlaySound.Items.Add(CreateNewSoundItem(System.IO.Path.GetFileNameWithoutExtension(s)));
             foreach (string s in customList)
