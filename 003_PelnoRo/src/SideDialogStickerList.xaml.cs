@@ -128,14 +128,14 @@ namespace PelnoRo
 
             foreach (var s in curItems)
             {
-                // Every recent path is skipped here, so a sticker already shown in the recent
-                // block is not added a second time.
-                if(!curRecentItems.Any(x=>x == s.GetSourceImagePath()))
+                // Recent paths shown above (the first 12) are skipped here, so a sticker already
+                // shown in the recent block is not added a second time.
+                if(!curRecentItems.Take(12).Any(x=>x == s.GetSourceImagePath()))
                     pnlStickers.Children.Add(CreateStickerItem(s, pnlStickers));
             }
             foreach (var s in curCustomItems)
             {
-                if (!curRecentItems.Any(x => x == s.GetSourceImagePath()))
+                if (!curRecentItems.Take(12).Any(x => x == s.GetSourceImagePath()))
                     pnlStickers.Children.Add(CreateStickerItem(s, pnlStickers, true));
             }
         }
@@ -404,7 +404,8 @@ namespace PelnoRo
                     RaiseSideDialogEvent(PlayFxDialogEventKind.FormCustom, PlayFxDialogListEventKind.ClickItem, res);
                 }
                 // The temp file is deleted after it is added.
-                File.Delete(tmpFile);
+                if (tmpFile != null)
+                    File.Delete(tmpFile);
             }
         }
         private VOStickerControl FindByUrl( string url)
