@@ -228,7 +228,7 @@ namespace PelnoRo
 
         private void edtFontFamily_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (visualControl == null || updating) { return; }
+            if (visualControl == null || updating || cbxFontFamily.SelectedItem == null) { return; }
             // Set so that reassigning ItemsSource and SelectedItem below does not re-enter this
             // handler.
             updating = true;
@@ -265,13 +265,13 @@ namespace PelnoRo
 
         private void udFontSize_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (visualControl == null || updating) { return; }
+            if (visualControl == null || updating || !udFontSize.Value.HasValue) { return; }
             visualControl.SetFontSize(udFontSize.Value.Value);
         }
 
         private void udPadding_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (visualControl == null || updating) { return; }
+            if (visualControl == null || updating || !udPadding.Value.HasValue) { return; }
             visualControl.TextPadding = new Thickness(udPadding.Value.Value);
         }
 
@@ -410,6 +410,7 @@ namespace PelnoRo
 
         private void udBorderWidth_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (!udBorderWidth.Value.HasValue) { return; }
             UpdateControlBorder();
         }
 
