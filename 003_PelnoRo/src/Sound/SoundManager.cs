@@ -55,7 +55,10 @@ namespace PelnoRo.Sound
             if (File.Exists(sourcePath))
                 return true;
 
-            // A path that is not a file is taken as a bare name and looked up by any extension in
+            if (Path.IsPathRooted(sourcePath))
+                return false;
+
+            // A relative path that is not a file is taken as a bare name and looked up by any extension in
             // the default sounds folder; the first match wins and replaces sourcePath.
             var files = Directory.GetFiles(SoundSettings.GetDefaultSoundsFolder(), sourcePath + ".*");
 
