@@ -17,7 +17,7 @@ namespace PelnoRo.Sound
         public List<SoundObject> Objects { get; private set; }
         public int TimelineLevels { get; private set; }
 
-        public IEnumerable<SoundObject> ObjectsVisibleAtTimeline { get { return Objects.Where(x => x.soundBase.ParentVOId == -1); } }
+        public IEnumerable<SoundObject> ObjectsVisibleAtTimeline { get { return Objects.Where(x => x.soundBase != null && x.soundBase.ParentVOId == -1); } }
 
         public SoundManager(VideoEditorCore editorCore)
         {
@@ -267,7 +267,7 @@ namespace PelnoRo.Sound
             {
                 SoundObject obj = array[i];
 
-                if (obj.soundBase.ParentVOId == -1)
+                if (obj.soundBase != null && obj.soundBase.ParentVOId == -1)
                 {
 
                     obj.TimelineLevel = 0;

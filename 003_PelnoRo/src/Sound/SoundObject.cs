@@ -145,6 +145,7 @@ namespace PelnoRo.Sound
     {
       // Must be set first, because the length and the FadeOut setter below both read StartFrame.
       StartFrame = soundManager.EditorCore.GetVideoFrameByTime(pos);
+      SoundBase sb = soundBase;
       if (dur > 0)
       {
         var end = soundManager.EditorCore.GetVideoFrameTime(soundManager.EditorCore.GetVideoFramesNumber() - 1, false);
@@ -159,7 +160,7 @@ namespace PelnoRo.Sound
         }
         // Must run after LengthInFrames is set. A 0.5 s fade is applied only when the span differs
         // from the source by more than 10 ms.
-        if (Math.Abs(dur - soundBase.SourceDuration) > 0.01)
+        if (sb != null && Math.Abs(dur - sb.SourceDuration) > 0.01)
           FadeOut = 0.5;
         else
           FadeOut = 0;
@@ -170,7 +171,7 @@ namespace PelnoRo.Sound
         FadeOut = 0;
       }
       // Loops only when the span is longer than the source. A duration of 0 or less never loops.
-      LoopAudio = dur > soundBase.SourceDuration;
+      LoopAudio = sb != null && dur > sb.SourceDuration;
     }
 
     public bool SetSoundTrack(Stream sound)
