@@ -251,11 +251,11 @@ namespace PelnoRo
             }
             else
             {
+                UpdateScroll(hScroll);
                 RedrawTimelineBack();
                 RedrawObjectsBack();
                 RedrawVisualObjects();
 
-                UpdateScroll(hScroll);
                 Position = hPos;
                 SetSelection(hSelStart, hSelEnd);
             }
@@ -974,6 +974,7 @@ namespace PelnoRo
                             // Add LoopedDuration
                             lockedVisualPosition = Math.Max(0, endTime -
                                 GetSoundAlignToDuration(lockedVisualObject.SoundObject.soundBase.SourceDuration, lockedVisualDuration));
+                            lockedVisualDuration = endTime - lockedVisualPosition;
                         }
                         break;
                     }
