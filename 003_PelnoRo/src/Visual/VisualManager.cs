@@ -442,6 +442,10 @@ namespace PelnoRo.Visual
                     {
                         ip.pSourceImageStream.Dispose();
                     }
+                    if (soundObject != null)
+                    {
+                        SoundManager.DeleteSoundObject(soundObject);
+                    }
                     return VisualObjectEditResult.Cancel;
                 }
             }
@@ -454,6 +458,10 @@ namespace PelnoRo.Visual
                     if (ip.pSourceImageStream != null && detachStream)
                     {
                         ip.pSourceImageStream.Dispose();
+                    }
+                    if (soundObject != null)
+                    {
+                        SoundManager.DeleteSoundObject(soundObject);
                     }
                     return VisualObjectEditResult.Failed;
                 }
@@ -808,9 +816,10 @@ namespace PelnoRo.Visual
                             {
                                 BBLog.Info(MethodBase.GetCurrentMethod(), "Updade object source image");
 
-                                if(st.SourceImage is BitmapImage)
+                                if(st.SourceImage is BitmapImage && (st.SourceImage as BitmapImage).UriSource != null)
                                 {
-                                    using (FileStream fileStream = new FileStream((st.SourceImage as BitmapImage).UriSource.LocalPath, FileMode.Open))
+                                    var srcUri = (st.SourceImage as BitmapImage).UriSource;
+                                    using (Stream fileStream = srcUri.Scheme == "pack" ? Application.GetResourceStream(srcUri).Stream : new FileStream(srcUri.LocalPath, FileMode.Open))
                                     {
                                         EditObject.SetSourceImage(fileStream);
                                     }
@@ -1103,9 +1112,11 @@ namespace PelnoRo.Visual
                     // of frame fs-1, so the whole duration of the deleted frames is counted.
                     removedTime += EditorCore.GetVideoFrameTime((uint)fs - 1, true) - 
                         EditorCore.GetVideoFrameTime((uint)f, false);
-                    // Deleting shifts later frames down, so the frame now at index fs is not the
-                    // one that was checked; the loop goes on from there.
+                    // Deleting shifts later frames down, so the span end moves back and the loop
+                    // goes on from index f.
                     FBXEditorCore.DeleteFrames((uint)f, (uint)fs - 1);
+                    lastFrame -= fs - f;
+                    fs = f;
                 }
                 else
                 {
