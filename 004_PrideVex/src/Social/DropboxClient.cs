@@ -285,7 +285,7 @@ namespace PrideVex.Social
 						},
 						commit = new
 						{
-							path = "/" + session.VideoId,
+							path = "/" + title,
 							mode = "add",
 							autorename = true,
 							mute = false,
@@ -295,7 +295,7 @@ namespace PrideVex.Social
 
 					using (ByteArrayContent content = new ByteArrayContent(new byte[] { }))
 					{
-						content.Headers.Add("Dropbox-API-Arg", JsonConvert.SerializeObject(o));
+						content.Headers.Add("Dropbox-API-Arg", JsonConvert.SerializeObject(o, new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii }));
 						content.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
 
 						dynamic r = this.Post<dynamic>(UploadVideoEndpoint + "finish", content);
@@ -352,9 +352,10 @@ namespace PrideVex.Social
 							path = path,
 							settings = new
 							{
-								access = privacyValue,
-								allow_download = "viewer",
-								require_password = true,
+								audience = privacyValue,
+								access = "viewer",
+								allow_download = true,
+								require_password = false,
 							},
 						};
 
@@ -473,7 +474,7 @@ namespace PrideVex.Social
 			try
 			{
 				this.SetAccessToken(userId, null, accessToken);
-				this.Post(OAuth2Endpoint + "token/revoke");
+				this.Post("2/auth/token/revoke");
 			}
 			catch { }
 		}
@@ -510,8 +511,9 @@ namespace PrideVex.Social
 					}
 				}
 
-				// Refreshed tokens are not applied to the request headers here, so this call uses
-				// whatever token was set before.
+				// The current access token, refreshed or not, is applied to the request headers
+				// before this call.
+				this.SetAccessToken(null, null, accessToken);
 				dynamic r = this.Post<dynamic>("2/users/get_current_account");
 				if (r != null)
 				{
