@@ -633,13 +633,16 @@ namespace PrideVex.Social
 			int port = GetRandomUnusedPort();
 			data.redirectURI = $"http://{IPAddress.Loopback}:{port}/";
 
+			data.state = RESTClient.randomDataBase64url(32);
+
 			// Authorizer expects space-separated scopes
 			data.url = OAuth2APIAddress + OAuth2Endpoint + "authorize"
 				+ "?scope=" + Uri.EscapeDataString(String.Join(" ", scopes))
 				+ "&redirect_uri=" + Uri.EscapeDataString(data.redirectURI)
 				+ "&response_type=code"
 				+ "&prompt=select_account"
-				+ "&client_id=" + clientId;
+				+ "&client_id=" + clientId
+				+ "&state=" + data.state;
 
 			BBLog.Info(MethodBase.GetCurrentMethod(), "Exit");
 			return data;
@@ -718,6 +721,12 @@ namespace PrideVex.Social
 			if (code == null)
 			{
 				BBLog.Error(MethodBase.GetCurrentMethod(), "Exit, malformed authorization response: {0}", context.Request.QueryString);
+				return new AuthResult(ErrorCode.Unknown);
+			}
+
+			if (context.Request.QueryString.Get("state") != data.state)
+			{
+				BBLog.Error(MethodBase.GetCurrentMethod(), "Exit, state mismatch in authorization response");
 				return new AuthResult(ErrorCode.Unknown);
 			}
 
