@@ -100,7 +100,12 @@ namespace PrideVex
             }
 
             var tasks = new List<Task>();
-            foreach (var item in workingItems)
+            List<Tuple<Thread, WebSocket>> items;
+            lock (workingItems)
+            {
+                items = new List<Tuple<Thread, WebSocket>>(workingItems);
+            }
+            foreach (var item in items)
             {
                 // Entries stay in the list after their socket closes until Stop clears it, so this
                 // state check is what skips dead sockets.
@@ -141,7 +146,10 @@ namespace PrideVex
                         BBLog.Info(MethodInfo.GetCurrentMethod(), "Request from client, accept");
                         var wsc = hc.AcceptWebSocketAsync(subProtocol: null).AsCancellable(cancelToken).Result;
                         var thd = new Thread(() => { ProcessSocket(this, wsc.WebSocket, cancelToken); });
-                        workingItems.Add(new Tuple<Thread, WebSocket>(thd, wsc.WebSocket));
+                        lock (workingItems)
+                        {
+                            workingItems.Add(new Tuple<Thread, WebSocket>(thd, wsc.WebSocket));
+                        }
                         thd.Start();
                     }
                     else
@@ -191,7 +199,15 @@ namespace PrideVex
                         break;
                     }
 
-                    var obj = self.DataFactory.Deserialize(GetMessage(buffer, receiveResult.Count));
+                    var bytes = new List<byte>(new ArraySegment<byte>(buffer.Array, buffer.Offset, receiveResult.Count));
+                    while (!receiveResult.EndOfMessage)
+                    {
+                        receiveResult = socket.ReceiveAsync(buffer, ct).AsCancellable(ct).Result;
+                        bytes.AddRange(new ArraySegment<byte>(buffer.Array, buffer.Offset, receiveResult.Count));
+                    }
+
+                    var data = bytes.ToArray();
+                    var obj = self.DataFactory.Deserialize(GetMessage(new ArraySegment<byte>(data), data.Length));
                     if (obj != null)
                     {
                         self.DataReceived(self, obj);
