@@ -137,13 +137,16 @@ namespace PrideVex
                             case BBUtils.DBT_DEVICEARRIVAL:
                                 {
                                     // lParam is read as a device-interface broadcast, the same
-                                    // structure type used for the filter at registration.
+                                    // structure type used for the filter at registration, only
+                                    // when the header's device type says it is one.
+                                    if (Marshal.ReadInt32(lParam, 4) != BBUtils.DBT_DEVTYP_DEVICEINTERFACE) break;
                                     BBUtils.DEV_BROADCAST_DEVICEINTERFACE devBroadcastDeviceInterface = (BBUtils.DEV_BROADCAST_DEVICEINTERFACE)Marshal.PtrToStructure(lParam, typeof(BBUtils.DEV_BROADCAST_DEVICEINTERFACE));
                                     OnVideoCaptureDeviceNotification(VideoCaptureDeviceNotificationType.Added, devBroadcastDeviceInterface.dbcc_name);
                                 }
                                 break;
                             case BBUtils.DBT_DEVICEREMOVECOMPLETE:
                                 {
+                                    if (Marshal.ReadInt32(lParam, 4) != BBUtils.DBT_DEVTYP_DEVICEINTERFACE) break;
                                     BBUtils.DEV_BROADCAST_DEVICEINTERFACE devBroadcastDeviceInterface = (BBUtils.DEV_BROADCAST_DEVICEINTERFACE)Marshal.PtrToStructure(lParam, typeof(BBUtils.DEV_BROADCAST_DEVICEINTERFACE));
                                     OnVideoCaptureDeviceNotification(VideoCaptureDeviceNotificationType.Removed, devBroadcastDeviceInterface.dbcc_name);
                                 }
