@@ -21,7 +21,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if ( pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack && pCustomProperties != null ) {
+                if ( pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack && pCustomProperties != null ) {
                     MemoryStream  pMemoryStream = new MemoryStream();
 
                     if ( TFBXEditorCore.ObjectToStream( pCustomProperties, pMemoryStream, pCustomProperties.GetType() ) ) {
@@ -51,7 +51,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if ( pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack && pWAVStream != null ) {
+                if ( pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack && pWAVStream != null ) {
                     new TFBXEditorAudioTrackPropertiesCore( pM ).FinalFileName =
                         this.pFBXEditorCore.SaveStreamToTempFile( pWAVStream, ".wav" );
                     this.pFBXEditorCore.RefreshObjectInCache( ui32ObjectId );

@@ -69,8 +69,8 @@ namespace FBXPlayerCore
         public virtual IEnumerator<TAudioTrackPropertiesCore> GetEnumerator()
         {
             // Returns this list itself rather than a new enumerator. All enumerations share one
-            // position, so a new walk continues from where the last one stopped unless Reset is
-            // called first.
+            // position, which is reset here so each new walk starts from the first element.
+            Reset();
             return this;
         }
 
@@ -128,7 +128,7 @@ namespace FBXPlayerCore
 
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     // A track's start frame is kept in the same ui32Frame field that markers use
                     // for their frame.
                     i32StartFrame = pM->ui32Frame;
@@ -148,7 +148,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     pM->ui32Frame = ui32StartFrame;
                 }
             }
@@ -172,7 +172,7 @@ namespace FBXPlayerCore
 
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     ui32LengthInFrames = pM->ui32LengthInFrames;
                 }
             }
@@ -193,7 +193,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     pM->ui32LengthInFrames = ui32LengthInFrames;
                 }
             }
@@ -216,7 +216,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if ( pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
+                if ( pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
                     TFBXEditorAudioTrackPropertiesCore    pProperties;
                            
                     pProperties = new TFBXEditorAudioTrackPropertiesCore ( pM );
@@ -256,11 +256,13 @@ namespace FBXPlayerCore
         {
             BBLog.InfoV( System.Reflection.MethodBase.GetCurrentMethod(), "Enter" );
 
+            bool  bLoaded = false;
+
             unsafe {
                 // The passed properties are matched to the editor object through their ObjectId.
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(pAudioTrackPropertiesCore.ObjectId);
 
-                if ( pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
+                if ( pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
                     TFBXEditorAudioTrackPropertiesCore    pProperties;
                            
                     pProperties = new TFBXEditorAudioTrackPropertiesCore ( pM );
@@ -278,12 +280,13 @@ namespace FBXPlayerCore
                                 pHeaderFile, pType );
 
                         pHeaderFile.Close();
+                        bLoaded = true;
                     }
                 }
             }
 
-            BBLog.InfoV( System.Reflection.MethodBase.GetCurrentMethod(), "Exit with {0}", false );
-            return false;
+            BBLog.InfoV( System.Reflection.MethodBase.GetCurrentMethod(), "Exit with {0}", bLoaded );
+            return bLoaded;
         }
 
         /// <summary>
@@ -302,7 +305,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(pAudioTrackPropertiesCore.ObjectId);
 
-                if ( pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
+                if ( pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
                     bSaved = 
                         SaveCustomProperties(
                             pAudioTrackPropertiesCore.ObjectId, 
@@ -329,7 +332,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if ( pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
+                if ( pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
                     // new string(char*) copies the object's wide-character buffer up to its first
                     // null character.
                     s_FinalFileName = 
@@ -356,7 +359,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     bDeleted = this.pFBXEditorCore.RemoveObjectById(ui32ObjectId);
                 }
             }
@@ -402,10 +405,12 @@ namespace FBXPlayerCore
         {
             BBLog.InfoV( System.Reflection.MethodBase.GetCurrentMethod(), "Enter" );
 
+            bool  bOpened = false;
+
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(pAudioTrackPropertiesCore.ObjectId);
 
-                if ( pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
+                if ( pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
                     TFBXEditorAudioTrackPropertiesCore    pProperties;
                            
                     pProperties = new TFBXEditorAudioTrackPropertiesCore ( pM );
@@ -417,12 +422,13 @@ namespace FBXPlayerCore
                                 FileMode.Open, 
                                 FileAccess.Read, 
                                 FileShare.Read );
+                        bOpened = true;
                     }
                 }
             }
 
-            BBLog.InfoV( System.Reflection.MethodBase.GetCurrentMethod(), "Exit with {0}", false );
-            return false;
+            BBLog.InfoV( System.Reflection.MethodBase.GetCurrentMethod(), "Exit with {0}", bOpened );
+            return bOpened;
         }
 
         /// <summary>
@@ -441,7 +447,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(pAudioTrackPropertiesCore.ObjectId);
 
-                if ( pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
+                if ( pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack ) {
                     bSaved = 
                         SaveWAV(
                             pAudioTrackPropertiesCore.ObjectId, 
@@ -468,7 +474,7 @@ namespace FBXPlayerCore
 
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     i64UserData = pM->i64UserData;
                 }
             }
@@ -484,7 +490,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     pM->i64UserData = i64UserData;
                 }
             }
@@ -507,7 +513,7 @@ namespace FBXPlayerCore
 
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     is32FadeOutFrames = pM->AudioTrack.ui32FadeOutFrames;
                 }
             }
@@ -528,7 +534,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     pM->AudioTrack.ui32FadeOutFrames = ui32FadeOutFrames;
                 }
             }
@@ -547,7 +553,7 @@ namespace FBXPlayerCore
 
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     // The native flag is a byte. Any nonzero value reads as true.
                     bLoopAudio = (pM->AudioTrack.bLoopAudio != 0) ? true : false;
                 }
@@ -566,7 +572,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
+                if (pM != null && pM->ui32Type == (int)TFBXMovieObject.Type.CAudioTrack) {
                     // Only 1 or 0 is ever written here, whatever the byte held before.
                     pM->AudioTrack.bLoopAudio = (byte)(bLoopAudio ? 1 : 0);
                 }
