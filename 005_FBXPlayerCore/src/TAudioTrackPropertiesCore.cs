@@ -317,13 +317,15 @@ namespace FBXPlayerCore
 
 		// Copy members
 		pAudioTrackProperties.StartFrame = this.StartFrame;
+		pAudioTrackProperties.LengthInFrames = this.LengthInFrames;
 		// The clone gets no WAV data; it must be opened again before it can be played or saved.
 		pAudioTrackProperties.pWAVStream = null;
 		pAudioTrackProperties.ui32ObjectId = this.ui32ObjectId;
-		// Fields are read directly from this object, so when it is attached these are its local
-		// values and not the list's.
-		pAudioTrackProperties.bLoopAudio = this.bLoopAudio;
-		pAudioTrackProperties.ui32FadeOutFrames = this.ui32FadeOutFrames;
+		// Values are read through the properties, so when this object is attached they come
+		// from the list.
+		pAudioTrackProperties.LoopAudio = this.LoopAudio;
+		pAudioTrackProperties.FadeOutFrames = this.FadeOutFrames;
+		pAudioTrackProperties.UserData = this.UserData;
 
 		return pAudioTrackProperties;
 	}
