@@ -22,7 +22,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     TFBXEditorImagePropertiesCore tFBXEditorImagePropertiesCore = new TFBXEditorImagePropertiesCore(objectById);
                     if ((ui32SaveLoadImageTypes & TImageObjectsListCore.SaveLoadImageSourceType) != 0u && pSourceImageStream != null)
@@ -65,7 +65,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1 && pCustomProperties != null)
+                if (objectById != null && *(int*)objectById == 1 && pCustomProperties != null)
                 {
                     MemoryStream memoryStream = new MemoryStream();
                     if (TFBXEditorCore.ObjectToStream(pCustomProperties, memoryStream, pCustomProperties.GetType()))

@@ -116,11 +116,12 @@ namespace FBXPlayerCore
         }
 
         /// <summary>
-        /// Returns this instance, so every enumerator shares i32CurrentIndex and enumeration does
-        /// not restart by itself. Call Reset before walking the list again.
+        /// Returns this instance, so every enumerator shares i32CurrentIndex, which is reset here so
+        /// each new walk starts from the first element.
         /// </summary>
         public virtual IEnumerator<TImagePropertiesCore> GetEnumerator()
         {
+            this.Reset();
             return this;
         }
 
@@ -175,7 +176,7 @@ namespace FBXPlayerCore
                 // Only objects whose first int equals 1 are handled as image objects. Any other
                 // value leaves the properties unchanged. The same check guards every per-id
                 // accessor below.
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     TFBXEditorImagePropertiesCore tFBXEditorImagePropertiesCore = new TFBXEditorImagePropertiesCore(objectById);
                     // Only the source and final flags act here. The context-stream bit 4 is not
@@ -263,7 +264,8 @@ namespace FBXPlayerCore
             bool flag = false;
             unsafe
             {
-                if (*(int*)this.pFBXEditorCore.GetObjectById(pImagePropertiesCore.ObjectId) == 1)
+                TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(pImagePropertiesCore.ObjectId);
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     // Always asks for a player cache update. SaveGifImages is the path that skips
                     // it.
@@ -309,7 +311,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     // A null BitmapSource is passed, and the GIF final stream goes in the
                     // context-dependent stream slot. The false argument skips the player cache
@@ -357,7 +359,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     // Visibility is a single byte. Any nonzero value reads as true.
                     result = (*((byte*)objectById + 10272) != 0);
@@ -373,7 +375,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     *(bool*)((byte*)objectById + 10272) = bVisible;
                 }
@@ -388,7 +390,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     // Depth shares this offset with SetDepth. Non-image ids give 0.
                     result = *(uint*)((byte*)objectById + 10268);
@@ -404,7 +406,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     *(int*)((byte*)objectById + 10268) = (int)ui32Depth;
                 }
@@ -419,7 +421,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     // Left is the first of two ints at offsets 16 and 20, the second being Top.
                     // Non-image ids give 0.
@@ -436,7 +438,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     *(int*)((byte*)objectById + 16) = i32Left;
                 }
@@ -451,7 +453,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     result = *(int*)((byte*)objectById + 20);
                 }
@@ -466,7 +468,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     *(int*)((byte*)objectById + 20) = i32Top;
                 }
@@ -481,7 +483,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     // The start frame at offset 8 and the length at offset 12 sit next to each
                     // other.
@@ -498,7 +500,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     *(int*)((byte*)objectById + 8) = (int)ui32StartFrame;
                 }
@@ -513,7 +515,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     result = *(uint*)((byte*)objectById + 12);
                 }
@@ -528,7 +530,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     *(int*)((byte*)objectById + 12) = (int)ui32LengthInFrames;
                 }
@@ -543,7 +545,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     // The fade-in count at 20520 and the fade-out count at 20524 are separate
                     // fields, next to the frame count at 20516.
@@ -560,7 +562,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     *(int*)((byte*)objectById + 20520) = (int)ui32FadeInFrames;
                 }
@@ -575,7 +577,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     result = *(uint*)((byte*)objectById + 20524);
                 }
@@ -590,7 +592,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     *(int*)((byte*)objectById + 20524) = (int)ui32FadeOutFrames;
                 }
@@ -605,7 +607,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     TFBXEditorImagePropertiesCore tFBXEditorImagePropertiesCore = new TFBXEditorImagePropertiesCore(objectById);
                     // Returns null when the custom-properties file does not exist or the object is
@@ -628,10 +630,11 @@ namespace FBXPlayerCore
         public virtual bool LoadCustomProperties(TImagePropertiesCore pImagePropertiesCore, Type pType)
         {
             BBLog.InfoV(MethodBase.GetCurrentMethod(), "Enter", new object[0]);
+            bool result = false;
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(pImagePropertiesCore.ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     TFBXEditorImagePropertiesCore tFBXEditorImagePropertiesCore = new TFBXEditorImagePropertiesCore(objectById);
                     if (System.IO.File.Exists(tFBXEditorImagePropertiesCore.CustomPropertiesFileName))
@@ -641,11 +644,12 @@ namespace FBXPlayerCore
                         // value.
                         pImagePropertiesCore.pCustomProperties = TFBXEditorCore.StreamToObject(fileStream, pType);
                         fileStream.Close();
+                        result = true;
                     }
                 }
             }
-            BBLog.InfoV(MethodBase.GetCurrentMethod(), "Exit with {0}", new object[] { false });
-            return false;
+            BBLog.InfoV(MethodBase.GetCurrentMethod(), "Exit with {0}", new object[] { result });
+            return result;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -655,7 +659,8 @@ namespace FBXPlayerCore
             bool flag = false;
             unsafe
             {
-                if (*(int*)this.pFBXEditorCore.GetObjectById(pImagePropertiesCore.ObjectId) == 1)
+                TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(pImagePropertiesCore.ObjectId);
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     // Forwards the object currently held in pCustomProperties. Non-image ids
                     // return false without saving.
@@ -675,7 +680,8 @@ namespace FBXPlayerCore
             {
                 // Only image objects are removed through this list. Other ids return false and are
                 // left in place.
-                if (*(int*)this.pFBXEditorCore.GetObjectById(ui32ObjectId) == 1)
+                TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     result = this.pFBXEditorCore.RemoveObjectById(ui32ObjectId);
                 }
@@ -709,7 +715,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     // This is the field that SaveGifImages fills with the GIF frame count.
                     // Non-image ids give 0.
@@ -726,7 +732,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     *(int*)((byte*)objectById + 20516) = (int)ui32FramesNumber;
                 }
@@ -741,7 +747,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     // User data is a 64-bit value, 8 bytes at this offset. It is read and written
                     // without interpretation.
@@ -758,7 +764,7 @@ namespace FBXPlayerCore
             unsafe
             {
                 TFBXMovieObject* objectById = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
-                if (*(int*)objectById == 1)
+                if (objectById != null && *(int*)objectById == 1)
                 {
                     *(long*)((byte*)objectById + 25648) = i64UserData;
                 }
