@@ -67,11 +67,11 @@ namespace FBXPlayerCore
 
         /// <summary>
         /// Returns this list itself rather than a new enumerator. Every enumeration therefore
-        /// shares one position, and a new walk continues from where the last one stopped unless
-        /// Reset is called first.
+        /// shares one position, which is moved back to the start each time an enumeration begins.
         /// </summary>
         public virtual IEnumerator<TMarkerPropertiesCore> GetEnumerator()
         {
+            this.Reset();
             return this;
         }
 
@@ -128,7 +128,7 @@ namespace FBXPlayerCore
 
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CMarker) {
+                if ( ( pM != null ) && (pM->ui32Type == (int)TFBXMovieObject.Type.CMarker) ) {
                     ui32Frame = pM->ui32Frame;
                 }
             }
@@ -147,7 +147,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CMarker) {
+                if ( ( pM != null ) && (pM->ui32Type == (int)TFBXMovieObject.Type.CMarker) ) {
                     pM->ui32Frame = ui32Frame;
                 }
             }
@@ -170,7 +170,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CMarker) {
+                if ( ( pM != null ) && (pM->ui32Type == (int)TFBXMovieObject.Type.CMarker) ) {
                     bDeleted = this.pFBXEditorCore.RemoveObjectById(ui32ObjectId);
                 }
             }
@@ -220,7 +220,7 @@ namespace FBXPlayerCore
 
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CMarker) {
+                if ( ( pM != null ) && (pM->ui32Type == (int)TFBXMovieObject.Type.CMarker) ) {
                     i64UserData = pM->i64UserData;
                 }
             }
@@ -236,7 +236,7 @@ namespace FBXPlayerCore
             unsafe {
                 TFBXMovieObject* pM = this.pFBXEditorCore.GetObjectById(ui32ObjectId);
 
-                if (pM->ui32Type == (int)TFBXMovieObject.Type.CMarker) {
+                if ( ( pM != null ) && (pM->ui32Type == (int)TFBXMovieObject.Type.CMarker) ) {
                     pM->i64UserData = i64UserData;
                 }
             }
