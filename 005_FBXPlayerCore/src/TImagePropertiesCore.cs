@@ -697,8 +697,9 @@ namespace FBXPlayerCore
 		pImageProperties.ui32ObjectId = this.ui32ObjectId;
 		pImageProperties.Depth = this.Depth;
 		pImageProperties.Visible = this.Visible;
-		// Streams, the final image and UserData are not copied, so the clone has no image data
-		// until something loads it.
+		// Streams and the final image are not copied, so the clone has no image data until
+		// something loads it.
+		pImageProperties.UserData = this.UserData;
 		pImageProperties.FramesNumber = this.FramesNumber;
 		pImageProperties.FadeInFrames = this.FadeInFrames;
 		pImageProperties.FadeOutFrames = this.FadeOutFrames;

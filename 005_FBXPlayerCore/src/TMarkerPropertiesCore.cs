@@ -185,6 +185,7 @@ namespace FBXPlayerCore
 
 		// Copy members
 		pMarkerPropertiesCore.Frame = this.Frame;
+		pMarkerPropertiesCore.UserData = this.UserData;
 		// Copied into the field because ObjectId is read-only; the clone keeps the same id but has
 		// no owning list.
 		pMarkerPropertiesCore.ui32ObjectId = this.ui32ObjectId;
