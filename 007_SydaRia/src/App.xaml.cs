@@ -134,7 +134,7 @@ namespace SydaRia
       BBLog.Info(MethodBase.GetCurrentMethod(), "Enter");
       base.OnSessionEnding(e);
 
-      e.Cancel = true;
+      e.Cancel = false;
 
       BBLog.Info(MethodBase.GetCurrentMethod(), "Exit");
     }
