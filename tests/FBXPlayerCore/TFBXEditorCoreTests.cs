@@ -68,6 +68,30 @@ namespace BradeVan.Tests
         }
 
         [Fact]
+        public void ObjectListsAreWalkedAgainAndGiveDefaultsForARemovedId()
+        {
+            using (TFBXEditorCore editor = OpenMovie())
+            {
+                uint audioId = 0, markerId = 0;
+                Assert.True(editor.InsertAudioTrack(new TAudioTrackPropertiesCore { StartFrame = 3, LengthInFrames = 20, pWAVStream = new MemoryStream(new byte[] { 4, 5 }) }, ref audioId));
+                Assert.True(editor.InsertMarker(new TMarkerPropertiesCore { Frame = 7 }, ref markerId));
+                TAudioTrackObjectsListCore tracks = editor.GetAudioTrackObjectsList();
+                TMarkerObjectsListCore markers = editor.GetMarkerObjectsList();
+                Assert.Equal(audioId, tracks.Single().ObjectId);
+                Assert.Equal(audioId, tracks.Single().ObjectId);
+                Assert.Equal(markerId, markers.Single().ObjectId);
+                Assert.Equal(markerId, markers.Single().ObjectId);
+
+                Assert.True(markers.RemoveById(markerId));
+                Assert.False(markers.RemoveById(markerId));
+                Assert.Equal(0u, markers.GetFrame(markerId));
+                Assert.True(tracks.RemoveById(audioId));
+                Assert.Equal(0u, tracks.GetLengthInFrames(audioId));
+                Assert.False(tracks.SaveWAV(audioId, new MemoryStream(new byte[] { 1 })));
+            }
+        }
+
+        [Fact]
         public void CropAndDeleteChangeTheFrameCount()
         {
             using (TFBXEditorCore editor = OpenMovie())

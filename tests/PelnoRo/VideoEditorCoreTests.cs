@@ -79,6 +79,15 @@ namespace BradeVan.Tests
         }
 
         [Fact]
+        public void AddSoundObject_MovedFileIsRefusedWithoutAnException()
+        {
+            string moved = Path.Combine(folder, "moved.wav");
+
+            Assert.Null(editor.SoundManager.AddSoundObject(0.5, new SoundBase() { SourcePath = moved }));
+            Assert.Empty(editor.SoundManager.Objects);
+        }
+
+        [Fact]
         public void SlowMotion_IsUndoneAndRedoneThroughTheProjectHistory()
         {
             OpenAsProject();
