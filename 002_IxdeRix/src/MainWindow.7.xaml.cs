@@ -99,7 +99,7 @@ namespace IxdeRix
 
             // True when the list selection is the recording being acted on; Remove uses it to
             // decide whether to move or restore the selection.
-            bool isItemSelected = videoList.SelectedItem != null && (videoList.SelectedItem as BBRecording).Path == recInfo.Path;
+            bool isItemSelected = recInfo != null && videoList.SelectedItem != null && (videoList.SelectedItem as BBRecording).Path == recInfo.Path;
 
             switch (e.Kind)
             {
@@ -642,10 +642,13 @@ namespace IxdeRix
 
         private void udChromeTopMargin_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // Value is nullable; this reads it directly with .Value.
-            app.settings.ChromeHookMargin.Top = udChromeTopMargin.Value.Value;
+            // Value is nullable; a cleared field leaves the setting as it is.
+            if (udChromeTopMargin.Value.HasValue)
+            {
+                app.settings.ChromeHookMargin.Top = udChromeTopMargin.Value.Value;
 
-            OnSettingChanged();
+                OnSettingChanged();
+            }
         }
 
 

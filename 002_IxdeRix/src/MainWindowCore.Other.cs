@@ -75,7 +75,7 @@ namespace IxdeRix
                 {
                     // The run stops at the first entry with a different SourcePath, so only
                     // adjacent siblings are grouped.
-                    if(!recordsList.files[i].SourcePath.Equals(sourcePath))
+                    if(!sourcePath.Equals(recordsList.files[i].SourcePath))
                     {
                         break;
                     }
@@ -379,8 +379,11 @@ namespace IxdeRix
         private void udSeconds_ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             BBLog.Info(MethodBase.GetCurrentMethod(), "Enter");
-            app.settings.SaveLastSeconds = (int)udSeconds.Value.Value;
-            OnSettingChanged();
+            if (udSeconds.Value.HasValue)
+            {
+                app.settings.SaveLastSeconds = (int)udSeconds.Value.Value;
+                OnSettingChanged();
+            }
             BBLog.Info(MethodBase.GetCurrentMethod(), "Exit");
         }
 

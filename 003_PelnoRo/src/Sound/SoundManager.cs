@@ -17,7 +17,7 @@ namespace PelnoRo.Sound
         public List<SoundObject> Objects { get; private set; }
         public int TimelineLevels { get; private set; }
 
-        public IEnumerable<SoundObject> ObjectsVisibleAtTimeline { get { return Objects.Where(x => x.soundBase.ParentVOId == -1); } }
+        public IEnumerable<SoundObject> ObjectsVisibleAtTimeline { get { return Objects.Where(x => x.soundBase != null && x.soundBase.ParentVOId == -1); } }
 
         public SoundManager(VideoEditorCore editorCore)
         {
@@ -55,7 +55,10 @@ namespace PelnoRo.Sound
             if (File.Exists(sourcePath))
                 return true;
 
-            // A path that is not a file is taken as a bare name and looked up by any extension in
+            if (Path.IsPathRooted(sourcePath))
+                return false;
+
+            // A relative path that is not a file is taken as a bare name and looked up by any extension in
             // the default sounds folder; the first match wins and replaces sourcePath.
             var files = Directory.GetFiles(SoundSettings.GetDefaultSoundsFolder(), sourcePath + ".*");
 
@@ -264,7 +267,7 @@ namespace PelnoRo.Sound
             {
                 SoundObject obj = array[i];
 
-                if (obj.soundBase.ParentVOId == -1)
+                if (obj.soundBase != null && obj.soundBase.ParentVOId == -1)
                 {
 
                     obj.TimelineLevel = 0;
