@@ -112,7 +112,7 @@ namespace BradeVan.Tests
     [Fact]
     public void GamesListResolvesAGameByItsExecutableName()
     {
-      string path = Path.Combine(RepoRoot(), "002_IxdeRix", "src", "GamesList.xml");
+      string path = Path.Combine(RepoRoot(), "IxdeRix", "src", "GamesList.xml");
       BBGamesList list;
       using (FileStream fs = File.OpenRead(path))
       {

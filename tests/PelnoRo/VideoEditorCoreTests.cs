@@ -9,7 +9,7 @@ using Xunit;
 namespace BradeVan.Tests
 {
     /// <summary>
-    /// The editor core of 003 over the engine stand-in, on a small MP4 made here (headers only:
+    /// The editor core of PelnoRo over the engine stand-in, on a small MP4 made here (headers only:
     /// 30 video frames at 25 fps, 640x360, and a 2-channel 16-bit 48 kHz sound track).
     /// </summary>
     public class VideoEditorCoreTests : IDisposable

@@ -15,7 +15,7 @@ using Xunit;
 namespace BradeVan.Tests
 {
     /// <summary>
-    /// The jobs of 004 (BBUtils.dll) against a local HttpListener: image search, video upload,
+    /// The jobs of PrideVex (BBUtils.dll) against a local HttpListener: image search, video upload,
     /// token refresh, report sending, the update SOAP client and the web socket server. The
     /// clients' fixed service addresses are replaced through their own HttpClient base address.
     /// </summary>
