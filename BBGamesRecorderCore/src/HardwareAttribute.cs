@@ -8,11 +8,11 @@ namespace BBGamesRecorderCore
   [AttributeUsage(AttributeTargets.Field)]
   public class HardwareAttribute : Attribute
   {
-    public bool IsHarware { get; private set; }
+    public bool IsHardware { get; private set; }
 
     public HardwareAttribute(bool isHardware)
     {
-      IsHarware = isHardware;
+      IsHardware = isHardware;
     }
   }
 }

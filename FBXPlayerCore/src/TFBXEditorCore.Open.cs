@@ -197,7 +197,7 @@ namespace FBXPlayerCore
 
                 for (int i = 0; i < inputMovies.Count && status; i++)
                 {
-                    parameters.ui32CurrrentMovie = (UInt32)i;
+                    parameters.ui32CurrentMovie = (UInt32)i;
 
                     fixed (char* pwcFileName = inputMovies[i].Item1)
                     {

@@ -121,7 +121,7 @@ namespace FBXPlayerCore
                     // Each movie gets a band of 100 units, and the current movie's progress is
                     // scaled into its own band. Movie 2 of 4 at 50 of 200 reports 2 * 100 + 50 *
                     // 100 / 200 = 225 out of 4 * 100 = 400.
-                    ui64Current = multiExportParameters.ui32CurrrentMovie * 100u + ui64Current * 100ul / ui64Total;
+                    ui64Current = multiExportParameters.ui32CurrentMovie * 100u + ui64Current * 100ul / ui64Total;
                     ui64Total = multiExportParameters.ui32TotalMovies * 100u;
                 }
 
@@ -1512,7 +1512,7 @@ namespace FBXPlayerCore
         {
             BBLogLibraryCore.BBLog.Info(MethodBase.GetCurrentMethod(), "Enter");
 
-            bool bStatuc = false;
+            bool bStatus = false;
 
             // CreateHardLinkW takes the destination first, while CopyFileW takes the source first.
             // A hard link requires both paths on the same volume, so the copy covers the other
@@ -1536,7 +1536,7 @@ namespace FBXPlayerCore
                     {
                         *pbWasCopied = true;
                     }
-                    bStatuc = true;
+                    bStatus = true;
                 }
                 else
                 {
@@ -1548,11 +1548,11 @@ namespace FBXPlayerCore
             else
             {
                 BBLogLibraryCore.BBLog.Info(MethodBase.GetCurrentMethod(), "HL created");
-                bStatuc = true;
+                bStatus = true;
             }
-            BBLogLibraryCore.BBLog.Info(MethodBase.GetCurrentMethod(), "Exit with {0}", bStatuc);
+            BBLogLibraryCore.BBLog.Info(MethodBase.GetCurrentMethod(), "Exit with {0}", bStatus);
 
-            return bStatuc;
+            return bStatus;
         }
         #endregion
 
@@ -1596,7 +1596,7 @@ namespace FBXPlayerCore
         {
             BBLogLibraryCore.BBLog.Info(MethodBase.GetCurrentMethod(), "Enter");
 
-            bool bStatu = TFBXEditorCore_MultiExportFinish(pFBXEditorBase);
+            bool bStatus = TFBXEditorCore_MultiExportFinish(pFBXEditorBase);
 
             // Once the parameters are cleared, later progress reports pass through without
             // multi-movie scaling.
@@ -1606,9 +1606,9 @@ namespace FBXPlayerCore
             }
             pFBXMultiExportProgressorParameters = null;
 
-            BBLogLibraryCore.BBLog.Info(MethodBase.GetCurrentMethod(), "Exit with {0}", bStatu);
+            BBLogLibraryCore.BBLog.Info(MethodBase.GetCurrentMethod(), "Exit with {0}", bStatus);
 
-            return bStatu;
+            return bStatus;
         }
 
         #endregion
@@ -1682,11 +1682,11 @@ namespace FBXPlayerCore
             // The end time is the last tick inside the last frame, that is start plus duration
             // minus one. This keeps the end lookup in the frame that holds it, not the one after.
             // A frame at 400000 with duration 400000 gives 799999.
-            UInt64 ui641 = pSourceVideoFramesInfo[ui32LastFrameIndex].Time + pSourceVideoFramesInfo[ui32LastFrameIndex].Duration - 1;
+            UInt64 ui64EndTime = pSourceVideoFramesInfo[ui32LastFrameIndex].Time + pSourceVideoFramesInfo[ui32LastFrameIndex].Duration - 1;
 
             // The end is converted to ms using the source movie's timing, then shifted by the
             // sub-movie offset. Milliseconds are the only scale the two movies share.
-            UInt64 ui64EndMs = TFBXEditorCore.TFBXEditorCore_VideoFrameTimeToMs(fbxSourceMovie.pFBXEditorBase, ui641) + ui64VideoTrackOffsetMs;
+            UInt64 ui64EndMs = TFBXEditorCore.TFBXEditorCore_VideoFrameTimeToMs(fbxSourceMovie.pFBXEditorBase, ui64EndTime) + ui64VideoTrackOffsetMs;
 
             // The start is the source first frame's ms time plus the same offset, converted into
             // this movie's frame time. It can then be compared with the Time and Duration values

@@ -39,7 +39,7 @@ namespace FBXPlayerCore
         /// <summary>
         /// The current movie being parsed.
         /// </summary>
-        public UInt32 ui32CurrrentMovie;
+        public UInt32 ui32CurrentMovie;
 
         /// <summary>
         /// The total amount of movies that are being parsed.
@@ -64,7 +64,7 @@ namespace FBXPlayerCore
                 thisAsCallback = null;
                 thisAsCallbackPointer = IntPtr.Zero;
                 // Both counters start at 0, which means 0 of 0 movies before any export begins.
-                ui32CurrrentMovie = 0;
+                ui32CurrentMovie = 0;
                 ui32TotalMovies = 0;
                 BBLog.Info(MethodBase.GetCurrentMethod(), "Exit");
             }//using

@@ -254,13 +254,13 @@ namespace IxdeRix
                 BBLog.Info(MethodBase.GetCurrentMethod(), "Before BBStyleHelper.Init()");
                 BBStyleHelper.Init();
 
-                bool ciman;
+                bool needReinstall;
                 // Runs before any settings are loaded, so a broken install shuts down without
-                // touching them. A true ciman means at least one failed file had no ".new"; false
+                // touching them. A true needReinstall means at least one failed file had no ".new"; false
                 // means every failed file was a pending upgrade.
-                if (!CheckAllModules(out ciman))
+                if (!CheckAllModules(out needReinstall))
                 {
-                    if (ciman)
+                    if (needReinstall)
                     {
                         BBDialog.Show(IxdeRix.Properties.Resources.Your_FBX_installation_is_incomplete, "FBX Game Recorder");
                     }

@@ -332,7 +332,7 @@ namespace IxdeRix
                 videoEditor.SaveVisualObject(true);
 
                 int editor_VisualCount = videoEditor.VisualObjectsCount;
-                bool editor_Modidied = videoEditor.Modified;
+                bool editorModified = videoEditor.Modified;
                 bool editor_VisualModified = videoEditor.VisualModified;
 
                 string path = videoEditor.RecInfo.Path;
@@ -357,7 +357,7 @@ namespace IxdeRix
                 // the list update.
                 BBRecordingInfo recInfo = recordsList.files.Where(x => x.Path == path).FirstOrDefault();
 
-                if (recInfo != null && (recInfo.ProjectPath != projectPath || editor_Modidied))
+                if (recInfo != null && (recInfo.ProjectPath != projectPath || editorModified))
                 {
                     recInfo.ProjectPath = projectPath;
                     if (thumbFrame != null)
@@ -369,8 +369,8 @@ namespace IxdeRix
                 // update stats
                 app.fbxWeb.UpdateMovieStat(new FBX_UpdateMovieStatEditObjectsCount(recInfo.StatId, editor_VisualCount));
 
-                if (editor_Modidied)
-                    app.fbxWeb.UpdateMovieStat(new FBX_UpdateMovieStatEdited(recInfo.StatId, editor_Modidied));
+                if (editorModified)
+                    app.fbxWeb.UpdateMovieStat(new FBX_UpdateMovieStatEdited(recInfo.StatId, editorModified));
 
                 foreach (var s in stickers)
                     app.fbxWeb.AddUsageStat(UsageStatAction.EditAddSticker, s, 1);

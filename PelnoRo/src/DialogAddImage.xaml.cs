@@ -186,7 +186,7 @@ namespace PelnoRo
                             if (VisualSettings.IsStickerFormatAllowed(img.RawFormat))
                             {
                                 // Оставляем исходный формат
-                                imageFileName = BBUtils.GetTempFile("WebImage" + VisualSettings.GetStickerExtentionByFormat(img.RawFormat));
+                                imageFileName = BBUtils.GetTempFile("WebImage" + VisualSettings.GetStickerExtensionByFormat(img.RawFormat));
 
                                 // Overwrite is on so a leftover file with the same name does not
                                 // make the copy throw.
@@ -267,7 +267,7 @@ namespace PelnoRo
                         if (VisualSettings.IsStickerFormatAllowed(img.RawFormat))
                         {
                             // Оставляем исходный формат
-                            tempFile = BBUtils.GetTempFile(Path.ChangeExtension(fileName, VisualSettings.GetStickerExtentionByFormat(img.RawFormat)));
+                            tempFile = BBUtils.GetTempFile(Path.ChangeExtension(fileName, VisualSettings.GetStickerExtensionByFormat(img.RawFormat)));
 
                             File.Copy(loadPCFileDialog.FileName, tempFile, true);
                         }

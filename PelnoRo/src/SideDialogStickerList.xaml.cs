@@ -283,16 +283,16 @@ namespace PelnoRo
             }
         }
 
-        private bool stikerLocked;
+        private bool stickerLocked;
         private void Sticker_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            stikerLocked = true;
+            stickerLocked = true;
             e.Handled = true;
         }
 
         public void Reset()
         {
-            stikerLocked = false;
+            stickerLocked = false;
         }
 
         /// <summary>
@@ -327,9 +327,9 @@ namespace PelnoRo
 
         private void Sticker_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (stikerLocked)
+            if (stickerLocked)
             {
-                stikerLocked = false;
+                stickerLocked = false;
                 var item = CreateItemData(sender as VOStickerControl);
                 RaiseSideDialogEvent(PlayFxDialogEventKind.FormCustom, PlayFxDialogListEventKind.DragItem, item);
             }
@@ -338,9 +338,9 @@ namespace PelnoRo
 
         private void Sticker_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (stikerLocked)
+            if (stickerLocked)
             {
-                stikerLocked = false;
+                stickerLocked = false;
                 var item = CreateItemData(sender as VOStickerControl);
                 RaiseSideDialogEvent(PlayFxDialogEventKind.FormCustom, PlayFxDialogListEventKind.ClickItem, item);
             }
@@ -376,7 +376,7 @@ namespace PelnoRo
                 {
                     // Copies the response in 4096-byte chunks until Read returns 0. The final
                     // write of 0 bytes does nothing.
-                    using(Stream stremResponse = (WebRequest.Create(dlg.ImageUrl) as HttpWebRequest).GetResponse().GetResponseStream())
+                    using(Stream responseStream = (WebRequest.Create(dlg.ImageUrl) as HttpWebRequest).GetResponse().GetResponseStream())
                     {
                         tmpFile = BBUtils.GetTempFile("FBXCustomGiphy.gif");
                         using(Stream stream = File.Open(tmpFile, FileMode.OpenOrCreate,FileAccess.Write))
@@ -386,7 +386,7 @@ namespace PelnoRo
                             int bytesRead = 0;
                             while(true)
                             {
-                                bytesRead = stremResponse.Read(bytes, 0, bytesLength);
+                                bytesRead = responseStream.Read(bytes, 0, bytesLength);
                                 stream.Write(bytes, 0, bytesRead);
                                 if (bytesRead <= 0)
                                     break;

@@ -837,7 +837,7 @@ namespace PelnoRo
         {
             if (lockedVisualObject != null)
             {
-                var hlockedVisualObject = lockedVisualObject;
+                var releasedObject = lockedVisualObject;
                 lockedVisualObject.ReleaseMouseCapture();
                 lockedVisualObject = null;
                 MouseMoveTimer.Stop();
@@ -846,13 +846,13 @@ namespace PelnoRo
 
                 if (lockedVisualObjectMoved)
                 {
-                    if (hlockedVisualObject.VisualObject != null)
+                    if (releasedObject.VisualObject != null)
                     {
-                        videoEditor.UpdateVisualObject(hlockedVisualObject.VisualObject, lockedVisualPosition, lockedVisualDuration);
+                        videoEditor.UpdateVisualObject(releasedObject.VisualObject, lockedVisualPosition, lockedVisualDuration);
                     }
-                    else if (hlockedVisualObject.SoundObject != null)
+                    else if (releasedObject.SoundObject != null)
                     {
-                        videoEditor.UpdateSoundObject(hlockedVisualObject.SoundObject, lockedVisualPosition, lockedVisualDuration);
+                        videoEditor.UpdateSoundObject(releasedObject.SoundObject, lockedVisualPosition, lockedVisualDuration);
                     }
                 }
 
@@ -860,11 +860,11 @@ namespace PelnoRo
                 // lies within the item's time range.
                 if (lockedVisualObjectMode == VisualDragMode.ResizeRight)
                 {
-                    ScrollAndPosition(hlockedVisualObject.Position + hlockedVisualObject.Duration - 0.001);
+                    ScrollAndPosition(releasedObject.Position + releasedObject.Duration - 0.001);
                 }
                 else
                 {
-                    ScrollAndPosition(hlockedVisualObject.Position);
+                    ScrollAndPosition(releasedObject.Position);
                 }
 
                 videoEditor.UpdateEditControlSettings();
@@ -1450,18 +1450,18 @@ namespace PelnoRo
             _SelectionStart = start;
             _SelectionEnd = end;
 
-            bool th = !(_SelectionStart == _SelectionEnd);
+            bool hasRange = !(_SelectionStart == _SelectionEnd);
             // The change event is raised while a range exists, and once when it becomes empty.
-            if (th || th != hasSelection)
+            if (hasRange || hasRange != hasSelection)
             {
-                Visibility vs = th ? Visibility.Visible : Visibility.Hidden;
+                Visibility vs = hasRange ? Visibility.Visible : Visibility.Hidden;
                 cvSelection.Visibility = vs;
                 voSelection.Visibility = vs;
                 RedrawSelection();
                 RaiseTimelineTimeEvent(_Position, TimelineTimeKind.SelectionChanged);
             }
 
-            hasSelection = th;
+            hasSelection = hasRange;
 
             // Any selection change resets loop playback, so the player stops repeating a range
             // that no longer exists.
@@ -1508,9 +1508,9 @@ namespace PelnoRo
             _AffectedTimeStart = Math.Max(Math.Min(start, VideoDuration), 0);
             _AffectedTimeEnd = Math.Max(Math.Min(end, VideoDuration), 0);
 
-            Visibility hhb = (_AffectedTimeStart != _AffectedTimeEnd) ? Visibility.Visible : Visibility.Hidden;
-            cvAffectedTime.Visibility = hhb;
-            cvAffectedTimeTop.Visibility = hhb;
+            Visibility affectedTimeVisibility = (_AffectedTimeStart != _AffectedTimeEnd) ? Visibility.Visible : Visibility.Hidden;
+            cvAffectedTime.Visibility = affectedTimeVisibility;
+            cvAffectedTimeTop.Visibility = affectedTimeVisibility;
             RedrawAffectedTime();
         }
 
@@ -1821,8 +1821,8 @@ namespace PelnoRo
             VOMarker m = (VOMarker)(sender as Path).Tag;
             double t = m.Time;
 
-            bool shoft = Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
-            if (shoft)
+            bool shiftDown = Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
+            if (shiftDown)
             {
                 if (_Position == _SelectionEnd)
                 {
@@ -1833,7 +1833,7 @@ namespace PelnoRo
                     SetSelectionInternal(t, _SelectionEnd, false);
                 }
             }
-            ScrollAndPosition(t, !shoft);
+            ScrollAndPosition(t, !shiftDown);
 
             LockMouseEvents = false;
         }

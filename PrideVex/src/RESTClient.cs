@@ -211,12 +211,12 @@ namespace PrideVex
 
         protected async Task<T> PostAsync<T>(string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return await PostAsync<T>(endpoint, GetPayoad(data), args, cancelToken);
+            return await PostAsync<T>(endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected async Task<T> PostAsync<T>(HttpClient _client, string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return await PostAsync<T>(_client, endpoint, GetPayoad(data), args, cancelToken);
+            return await PostAsync<T>(_client, endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected async Task<T> PostAsync<T>(string endpoint, HttpContent content, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
@@ -263,12 +263,12 @@ namespace PrideVex
 
         protected async Task<HttpResponseMessage> PostAsync(string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return await PostAsync(endpoint, GetPayoad(data), args, cancelToken);
+            return await PostAsync(endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected async Task<HttpResponseMessage> PostAsync(HttpClient _client, string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return await PostAsync(_client, endpoint, GetPayoad(data), args, cancelToken);
+            return await PostAsync(_client, endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected async Task<HttpResponseMessage> PostAsync(string endpoint, HttpContent content, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
@@ -277,7 +277,7 @@ namespace PrideVex
         }
 
         /// <summary>
-        /// content may be null when GetPayoad was given null data, producing a request with no
+        /// content may be null when GetPayload was given null data, producing a request with no
         /// body.
         /// </summary>
         protected virtual async Task<HttpResponseMessage> PostAsync(HttpClient _client, string endpoint, HttpContent content, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
@@ -292,12 +292,12 @@ namespace PrideVex
 
         protected T Post<T>(string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return Post<T>(endpoint, GetPayoad(data), args, cancelToken);
+            return Post<T>(endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected T Post<T>(HttpClient _client, string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return Post<T>(_client, endpoint, GetPayoad(data), args, cancelToken);
+            return Post<T>(_client, endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected T Post<T>(string endpoint, HttpContent content, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
@@ -340,12 +340,12 @@ namespace PrideVex
 
         protected HttpResponseMessage Post(string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return Post(endpoint, GetPayoad(data), args, cancelToken);
+            return Post(endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected HttpResponseMessage Post(HttpClient _client, string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return Post(_client, endpoint, GetPayoad(data), args, cancelToken);
+            return Post(_client, endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected HttpResponseMessage Post(string endpoint, HttpContent content, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
@@ -376,12 +376,12 @@ namespace PrideVex
 
         protected async Task<T> PutAsync<T>(string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return await PutAsync<T>(endpoint, GetPayoad(data), args, cancelToken);
+            return await PutAsync<T>(endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected async Task<T> PutAsync<T>(HttpClient _client, string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return await PutAsync<T>(_client, endpoint, GetPayoad(data), args, cancelToken);
+            return await PutAsync<T>(_client, endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected async Task<T> PutAsync<T>(string endpoint, HttpContent content, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
@@ -427,12 +427,12 @@ namespace PrideVex
 
         protected async Task<HttpResponseMessage> PutAsync(string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return await PutAsync(endpoint, GetPayoad(data), args, cancelToken);
+            return await PutAsync(endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected async Task<HttpResponseMessage> PutAsync(HttpClient _client, string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return await PutAsync(_client, endpoint, GetPayoad(data), args, cancelToken);
+            return await PutAsync(_client, endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected async Task<HttpResponseMessage> PutAsync(string endpoint, HttpContent content, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
@@ -452,12 +452,12 @@ namespace PrideVex
 
         protected T Put<T>(string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return Put<T>(endpoint, GetPayoad(data), args, cancelToken);
+            return Put<T>(endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected T Put<T>(HttpClient _client, string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return Put<T>(_client, endpoint, GetPayoad(data), args, cancelToken);
+            return Put<T>(_client, endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected T Put<T>(string endpoint, HttpContent content, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
@@ -500,12 +500,12 @@ namespace PrideVex
 
         protected HttpResponseMessage Put(string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return Put(endpoint, GetPayoad(data), args, cancelToken);
+            return Put(endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected HttpResponseMessage Put(HttpClient _client, string endpoint, object data, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
         {
-            return Put(_client, endpoint, GetPayoad(data), args, cancelToken);
+            return Put(_client, endpoint, GetPayload(data), args, cancelToken);
         }
 
         protected HttpResponseMessage Put(string endpoint, HttpContent content, string args = null, CancellationToken? cancelToken = default(CancellationToken?))
@@ -577,7 +577,7 @@ namespace PrideVex
         // UTILS
         // --------------------------------------------------------
 
-        protected static HttpContent GetPayoad(object data)
+        protected static HttpContent GetPayload(object data)
         {
             if (data == null) return null;
 
@@ -632,11 +632,11 @@ namespace PrideVex
         }
 
         // Hash an input string and return the 32 byte hash.
-        protected static byte[] sha256(string inputStirng)
+        protected static byte[] sha256(string inputString)
         {
             // ASCII encoding turns every non-ASCII character into '?', so different non-ASCII
             // inputs can hash identically.
-            byte[] bytes = Encoding.ASCII.GetBytes(inputStirng);
+            byte[] bytes = Encoding.ASCII.GetBytes(inputString);
             SHA256Managed sha256 = new SHA256Managed();
             return sha256.ComputeHash(bytes);
         }

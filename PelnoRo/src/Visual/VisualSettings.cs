@@ -111,7 +111,7 @@ namespace PelnoRo.Visual
             return AllowedStickerFormats.Where(x => format.Equals(x.Key)).Count() > 0;
         }
 
-        public static string GetStickerExtentionByFormat(ImageFormat format)
+        public static string GetStickerExtensionByFormat(ImageFormat format)
         {
             // Returns null for formats not in the table.
             return AllowedStickerFormats.Where(x => format.Equals(x.Key)).Select(x => x.Value).FirstOrDefault();

@@ -23,7 +23,7 @@ namespace PrideVex.Social
 			this.httpClient.BaseAddress = new Uri("https://api.dropboxapi.com/");
 		}
 
-		public override void SetAccessToken(string clietnId, string userId, string accessToken)
+		public override void SetAccessToken(string clientId, string userId, string accessToken)
 		{
 			this.httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
 		}

@@ -368,9 +368,9 @@ namespace PrideVex.Social
 
                     content.Add(new ByteArrayContent(data), "file");
 
-                    HttpClient postCLient = new HttpClient();
+                    HttpClient postClient = new HttpClient();
 
-                    HttpResponseMessage response = await postCLient.PostAsync(initImage.Url, content);
+                    HttpResponseMessage response = await postClient.PostAsync(initImage.Url, content);
                     if (!response.IsSuccessStatusCode)
                     {
                         string res = await response.Content.ReadAsStringAsync();

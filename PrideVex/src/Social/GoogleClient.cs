@@ -1085,7 +1085,7 @@ namespace PrideVex.Social
                 // effort.
                 using (var client = new HttpClient())
                 {
-                    using (var httpResult = client.PostAsync("https://accounts.google.com/o/oauth2/revoke", GetPayoad(content)).Result)
+                    using (var httpResult = client.PostAsync("https://accounts.google.com/o/oauth2/revoke", GetPayload(content)).Result)
                     {
                         // status doesn't matter
                     }
