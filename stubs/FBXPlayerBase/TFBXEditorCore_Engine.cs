@@ -49,7 +49,7 @@ namespace FBXPlayerCore
         private static readonly Dictionary<int, TFBXEditorEngine> Engines = new Dictionary<int, TFBXEditorEngine>();
         private static int i32LastEngine;
 
-        private static unsafe TFBXEditorEngine E(TFBXEditorBase* p)
+        private static unsafe TFBXEditorEngine EngineOf(TFBXEditorBase* p)
         {
             lock (Engines)
                 return Engines[p->i32Handle];
@@ -76,7 +76,7 @@ namespace FBXPlayerCore
 
         private static unsafe void TFBXEditorCore_SetCallbacks(TFBXEditorBase* p, void* pUserData, TFrameDisplayedCallback frameDisplayed, TEndOfPlayCallback endOfPlay)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             e.pUserData = (IntPtr)pUserData;
             e.FrameDisplayed = frameDisplayed;
             e.EndOfPlay = endOfPlay;
@@ -95,7 +95,7 @@ namespace FBXPlayerCore
 
         private static unsafe void TFBXEditorCore_CloseFile(TFBXEditorBase* p)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             e.bPlaying = false;
             foreach (IntPtr o in e.Objects)
                 Marshal.FreeHGlobal(o);
@@ -118,12 +118,12 @@ namespace FBXPlayerCore
                 while (fs.Position + 8 <= fs.Length && moov == null)
                 {
                     fs.Read(header, 0, 8);
-                    long size = BE(header, 0, 4);
+                    long size = ReadBigEndian(header, 0, 4);
                     int headerSize = 8;
                     if (size == 1)
                     {
                         fs.Read(header, 8, 8);
-                        size = BE(header, 8, 8);
+                        size = ReadBigEndian(header, 8, 8);
                         headerSize = 16;
                     }
                     else if (size == 0)
@@ -153,21 +153,21 @@ namespace FBXPlayerCore
                     if (type == "tkhd")
                     {
                         int o = moov[c] == 1 ? c + 88 : c + 76;
-                        w = (uint)(BE(moov, o, 4) >> 16);
-                        h = (uint)(BE(moov, o + 4, 4) >> 16);
+                        w = (uint)(ReadBigEndian(moov, o, 4) >> 16);
+                        h = (uint)(ReadBigEndian(moov, o + 4, 4) >> 16);
                     }
                     else if (type == "mdhd")
-                        scale = (uint)BE(moov, moov[c] == 1 ? c + 20 : c + 12, 4);
+                        scale = (uint)ReadBigEndian(moov, moov[c] == 1 ? c + 20 : c + 12, 4);
                     else if (type == "hdlr")
                         handler = Encoding.ASCII.GetString(moov, c + 8, 4);
                     else if (type == "stts")
-                        for (long i = 0, n = BE(moov, c + 4, 4); i < n; i++)
-                            stts.Add(new long[] { BE(moov, c + 8 + (int)i * 8, 4), BE(moov, c + 12 + (int)i * 8, 4) });
+                        for (long i = 0, n = ReadBigEndian(moov, c + 4, 4); i < n; i++)
+                            stts.Add(new long[] { ReadBigEndian(moov, c + 8 + (int)i * 8, 4), ReadBigEndian(moov, c + 12 + (int)i * 8, 4) });
                     else if (type == "stsd" && b[1] - c >= 8 + 36)
                     {
-                        ch = (uint)BE(moov, c + 8 + 24, 2);
-                        ss = (uint)BE(moov, c + 8 + 26, 2);
-                        freq = (uint)(BE(moov, c + 8 + 32, 4) >> 16);
+                        ch = (uint)ReadBigEndian(moov, c + 8 + 24, 2);
+                        ss = (uint)ReadBigEndian(moov, c + 8 + 26, 2);
+                        freq = (uint)(ReadBigEndian(moov, c + 8 + 32, 4) >> 16);
                     }
                 }
                 if (handler == "vide" && frames == null && scale != 0)
@@ -217,7 +217,7 @@ namespace FBXPlayerCore
             int i = i32Start;
             while (i + 8 <= i32End)
             {
-                int size = (int)BE(d, i, 4);
+                int size = (int)ReadBigEndian(d, i, 4);
                 string type = Encoding.ASCII.GetString(d, i + 4, 4);
                 if (size < 8 || i + size > i32End)
                     yield break;
@@ -231,7 +231,7 @@ namespace FBXPlayerCore
             }
         }
 
-        private static long BE(byte[] d, int i32Offset, int i32Bytes)
+        private static long ReadBigEndian(byte[] d, int i32Offset, int i32Bytes)
         {
             long v = 0;
             for (int i = 0; i < i32Bytes; i++)
@@ -256,7 +256,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_OpenFile(TFBXEditorBase* p, char* pwcFileName, int i32Renderer, TProgressEventStatic progress, void* pUserData)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             TFBXEditorCore_CloseFile(p);
             e.i32Renderer = i32Renderer;
             if (!File.Exists(new string(pwcFileName)) || !AppendMovie(e, new string(pwcFileName)))
@@ -266,7 +266,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_MultiExport(TFBXEditorBase* p, char* pwcFileName, uint ui32Width, uint ui32Height, uint ui32Fps, int i32Options, TProgressEventStatic progress, void* pUserData)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (!File.Exists(new string(pwcFileName)) || !AppendMovie(e, new string(pwcFileName)))
                 return false;
             e.ui32Width = ui32Width;
@@ -276,7 +276,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_MultiExportFinish(TFBXEditorBase* p)
         {
-            Retime(E(p));
+            Retime(EngineOf(p));
             return true;
         }
 
@@ -286,7 +286,7 @@ namespace FBXPlayerCore
         /// </summary>
         private static unsafe bool TFBXEditorCore_Export(TFBXEditorBase* p, char* pwcFileName, uint ui32Width, uint ui32Height, uint ui32Fps, int i32Quality, bool bGif, bool bLoop)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             string strFileName = new string(pwcFileName);
             if (e.Sources.Count == 0)
                 return false;
@@ -307,7 +307,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_SaveStateToFile(TFBXEditorBase* p, char* pwcFileName)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             try
             {
                 using (BinaryWriter w = new BinaryWriter(new FileStream(new string(pwcFileName), FileMode.Create)))
@@ -340,7 +340,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_RestoreStateFromFile(TFBXEditorBase* p, char* pwcFileName, uint ui32CurrentFrame)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (!File.Exists(new string(pwcFileName)))
                 return false;
             TFBXEditorCore_CloseFile(p);
@@ -367,20 +367,20 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_GetAudioTrackProperties(TFBXEditorBase* p, uint* pui32Channels, uint* pui32SampleSize, uint* pui32Frequency)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             *pui32Channels = e.ui32Channels;
             *pui32SampleSize = e.ui32SampleSize;
             *pui32Frequency = e.ui32Frequency;
             return e.ui32Channels != 0;
         }
 
-        private static unsafe uint TFBXEditorCore_GetAudioFramesNumber(TFBXEditorBase* p) { return E(p).ui32AudioFrames; }
+        private static unsafe uint TFBXEditorCore_GetAudioFramesNumber(TFBXEditorBase* p) { return EngineOf(p).ui32AudioFrames; }
 
-        private static unsafe uint TFBXEditorCore_GetVideoFramesNumber(TFBXEditorBase* p) { return (uint)E(p).Frames.Count; }
+        private static unsafe uint TFBXEditorCore_GetVideoFramesNumber(TFBXEditorBase* p) { return (uint)EngineOf(p).Frames.Count; }
 
         private static unsafe void TFBXEditorCore_Refresh(TFBXEditorBase* p) { }
 
-        private static unsafe bool TFBXEditorCore_IsPlaying(TFBXEditorBase* p) { return E(p).bPlaying; }
+        private static unsafe bool TFBXEditorCore_IsPlaying(TFBXEditorBase* p) { return EngineOf(p).bPlaying; }
 
         /// <summary>
         /// Steps through the frames from the current one at their frame times, reporting each
@@ -388,7 +388,7 @@ namespace FBXPlayerCore
         /// </summary>
         private static unsafe bool TFBXEditorCore_Play(TFBXEditorBase* p)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (e.bPlaying || e.Frames.Count == 0)
                 return false;
             e.bPlaying = true;
@@ -414,13 +414,13 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_Stop(TFBXEditorBase* p)
         {
-            E(p).bPlaying = false;
+            EngineOf(p).bPlaying = false;
             return true;
         }
 
         private static unsafe bool TFBXEditorCore_SeekFrame(TFBXEditorBase* p, uint ui32Frame)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (ui32Frame >= e.Frames.Count)
                 return false;
             e.ui32CurrentFrame = ui32Frame;
@@ -431,11 +431,11 @@ namespace FBXPlayerCore
 
         private static unsafe void TFBXEditorCore_SetOutputWindow(TFBXEditorBase* p, HWND__* hWnd, int i32Left, int i32Top, uint ui32Width, uint ui32Height) { }
 
-        private static unsafe uint TFBXEditorCore_GetWidth(TFBXEditorBase* p) { return E(p).ui32Width; }
+        private static unsafe uint TFBXEditorCore_GetWidth(TFBXEditorBase* p) { return EngineOf(p).ui32Width; }
 
-        private static unsafe uint TFBXEditorCore_GetHeight(TFBXEditorBase* p) { return E(p).ui32Height; }
+        private static unsafe uint TFBXEditorCore_GetHeight(TFBXEditorBase* p) { return EngineOf(p).ui32Height; }
 
-        private static unsafe uint TFBXEditorCore_GetCurrentFrame(TFBXEditorBase* p) { return E(p).ui32CurrentFrame; }
+        private static unsafe uint TFBXEditorCore_GetCurrentFrame(TFBXEditorBase* p) { return EngineOf(p).ui32CurrentFrame; }
 
         /// <summary>
         /// Renders nothing: the image buffer is left as it is.
@@ -444,7 +444,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_CropFrames(TFBXEditorBase* p, uint ui32Start, uint ui32End)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (ui32Start > ui32End || ui32End >= e.Frames.Count)
                 return false;
             e.Frames.RemoveRange((int)ui32End + 1, e.Frames.Count - (int)ui32End - 1);
@@ -455,7 +455,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_DeleteFrames(TFBXEditorBase* p, uint ui32Start, uint ui32End)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (ui32Start > ui32End || ui32End >= e.Frames.Count)
                 return false;
             e.Frames.RemoveRange((int)ui32Start, (int)(ui32End - ui32Start + 1));
@@ -465,7 +465,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_RepeatFrames(TFBXEditorBase* p, uint ui32Start, uint ui32End)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (ui32Start > ui32End || ui32End >= e.Frames.Count)
                 return false;
             List<TFBXEditorEngine.TFrame> copies = new List<TFBXEditorEngine.TFrame>();
@@ -481,7 +481,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_FreezeFrame(TFBXEditorBase* p, uint ui32Frame, uint ui32LengthInFrames)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (ui32Frame >= e.Frames.Count)
                 return false;
             TFBXEditorEngine.TFrame f = e.Frames[(int)ui32Frame];
@@ -493,7 +493,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_FreezeFrame(TFBXEditorBase* p, uint ui32Frame, double dSeconds)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (ui32Frame >= e.Frames.Count || e.Frames[(int)ui32Frame].i64Duration <= 0)
                 return false;
             return TFBXEditorCore_FreezeFrame(p, ui32Frame, (uint)Math.Round(dSeconds * 10000000.0 / e.Frames[(int)ui32Frame].i64Duration));
@@ -501,7 +501,7 @@ namespace FBXPlayerCore
 
         private static unsafe bool TFBXEditorCore_CheckSampleTimes(TFBXEditorBase* p)
         {
-            List<TFBXEditorEngine.TFrame> frames = E(p).Frames;
+            List<TFBXEditorEngine.TFrame> frames = EngineOf(p).Frames;
             for (int i = 1; i < frames.Count; i++)
                 if (frames[i].i64Time <= frames[i - 1].i64Time)
                     return false;
@@ -510,7 +510,7 @@ namespace FBXPlayerCore
 
         private static unsafe uint TFBXEditorCore_FindVideoFrameIndexByTime(TFBXEditorBase* p, ulong ui64Time)
         {
-            List<TFBXEditorEngine.TFrame> frames = E(p).Frames;
+            List<TFBXEditorEngine.TFrame> frames = EngineOf(p).Frames;
             for (int i = 0; i < frames.Count; i++)
                 if ((long)ui64Time < frames[i].i64Time + frames[i].i64Duration)
                     return (uint)i;
@@ -524,7 +524,7 @@ namespace FBXPlayerCore
 
         private static unsafe void TFBXEditorCore_GetVideoFrameInfo(TFBXEditorBase* p, uint ui32Index, TMP4VideoFrameInfo* pInfo)
         {
-            TFBXEditorEngine.TFrame f = E(p).Frames[(int)ui32Index];
+            TFBXEditorEngine.TFrame f = EngineOf(p).Frames[(int)ui32Index];
             pInfo->i64Time = f.i64Time;
             pInfo->i64Duration = f.i64Duration;
             pInfo->Effect = f.Effect;
@@ -534,19 +534,19 @@ namespace FBXPlayerCore
 
         private static unsafe ulong TFBXEditorCore_VideoFrameTimeFromMs(TFBXEditorBase* p, ulong ui64TimeMs) { return ui64TimeMs * 10000; }
 
-        private static unsafe void TFBXEditorCore_SetMasterVolume(TFBXEditorBase* p, float fVolume) { E(p).fMasterVolume = fVolume; }
+        private static unsafe void TFBXEditorCore_SetMasterVolume(TFBXEditorBase* p, float fVolume) { EngineOf(p).fMasterVolume = fVolume; }
 
-        private static unsafe double TFBXEditorCore_GetMasterVolume(TFBXEditorBase* p) { return E(p).fMasterVolume; }
+        private static unsafe double TFBXEditorCore_GetMasterVolume(TFBXEditorBase* p) { return EngineOf(p).fMasterVolume; }
 
-        private static unsafe void TFBXEditorCore_SetMute(TFBXEditorBase* p, bool bMute) { E(p).bMute = bMute; }
+        private static unsafe void TFBXEditorCore_SetMute(TFBXEditorBase* p, bool bMute) { EngineOf(p).bMute = bMute; }
 
-        private static unsafe bool TFBXEditorCore_GetMute(TFBXEditorBase* p) { return E(p).bMute; }
+        private static unsafe bool TFBXEditorCore_GetMute(TFBXEditorBase* p) { return EngineOf(p).bMute; }
 
-        private static unsafe int TFBXEditorCore_GetRenderer(TFBXEditorBase* p) { return E(p).i32Renderer; }
+        private static unsafe int TFBXEditorCore_GetRenderer(TFBXEditorBase* p) { return EngineOf(p).i32Renderer; }
 
         private static unsafe double TFBXEditorCore_GetPlayFPS(TFBXEditorBase* p)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (e.Frames.Count == 0)
                 return 0;
             TFBXEditorEngine.TFrame last = e.Frames[e.Frames.Count - 1];
@@ -556,7 +556,7 @@ namespace FBXPlayerCore
         private static unsafe int TFBXEditorCore_GetMovieObjectCount(TFBXEditorBase* p, TFBXMovieObjectTypes type)
         {
             int i32Count = 0;
-            foreach (IntPtr o in E(p).Objects)
+            foreach (IntPtr o in EngineOf(p).Objects)
                 if (((TFBXMovieObject*)o)->ui32Type == (int)type)
                     i32Count++;
             return i32Count;
@@ -564,7 +564,7 @@ namespace FBXPlayerCore
 
         private static unsafe TFBXMovieObject* TFBXEditorCore_GetMovieObjectAt(TFBXEditorBase* p, TFBXMovieObjectTypes type, int i32Index)
         {
-            foreach (IntPtr o in E(p).Objects)
+            foreach (IntPtr o in EngineOf(p).Objects)
                 if (((TFBXMovieObject*)o)->ui32Type == (int)type && i32Index-- == 0)
                     return (TFBXMovieObject*)o;
             return null;
@@ -572,7 +572,7 @@ namespace FBXPlayerCore
 
         private static unsafe TFBXMovieObject* TFBXEditorCore_GetObjectById(TFBXEditorBase* p, uint ui32Id)
         {
-            foreach (IntPtr o in E(p).Objects)
+            foreach (IntPtr o in EngineOf(p).Objects)
                 if (((TFBXMovieObject*)o)->FObjectId == ui32Id)
                     return (TFBXMovieObject*)o;
             return null;
@@ -583,7 +583,7 @@ namespace FBXPlayerCore
             TFBXMovieObject* o = TFBXEditorCore_GetObjectById(p, ui32Id);
             if (o == null)
                 return false;
-            E(p).Objects.Remove((IntPtr)o);
+            EngineOf(p).Objects.Remove((IntPtr)o);
             Marshal.FreeHGlobal((IntPtr)o);
             return true;
         }
@@ -594,7 +594,7 @@ namespace FBXPlayerCore
         /// </summary>
         private static unsafe bool InsertObject(TFBXEditorBase* p, TFBXMovieObject* pObject)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             TFBXMovieObject* o = (TFBXMovieObject*)Marshal.AllocHGlobal(sizeof(TFBXMovieObject));
             pObject->FObjectId = ++e.i32NextObjectId;
             *o = *pObject;
@@ -610,30 +610,30 @@ namespace FBXPlayerCore
 
         private static unsafe void TFBXEditorCore_RefreshObjectInCache(TFBXEditorBase* p, uint ui32Id) { }
 
-        private static unsafe double TFBXEditorCore_GetSpeedFactor(TFBXEditorBase* p) { return E(p).dSpeedFactor; }
+        private static unsafe double TFBXEditorCore_GetSpeedFactor(TFBXEditorBase* p) { return EngineOf(p).dSpeedFactor; }
 
-        private static unsafe void TFBXEditorCore_SetSpeedFactor(TFBXEditorBase* p, double dSpeedFactor) { E(p).dSpeedFactor = dSpeedFactor; }
+        private static unsafe void TFBXEditorCore_SetSpeedFactor(TFBXEditorBase* p, double dSpeedFactor) { EngineOf(p).dSpeedFactor = dSpeedFactor; }
 
         private static double TFBXEditorCore_GetMinSpeedFactor() { return 0.25; }
 
         private static double TFBXEditorCore_GetMaxSpeedFactor() { return 4.0; }
 
-        private static unsafe TFBXVideoDecoders TFBXEditorCore_GetVideoDecoder(TFBXEditorBase* p) { return E(p).Decoder; }
+        private static unsafe TFBXVideoDecoders TFBXEditorCore_GetVideoDecoder(TFBXEditorBase* p) { return EngineOf(p).Decoder; }
 
-        private static unsafe void TFBXEditorCore_SetVideoDecoder(TFBXEditorBase* p, TFBXVideoDecoders decoder) { E(p).Decoder = decoder; }
+        private static unsafe void TFBXEditorCore_SetVideoDecoder(TFBXEditorBase* p, TFBXVideoDecoders decoder) { EngineOf(p).Decoder = decoder; }
 
-        private static unsafe uint TFBXEditorCore_GetVideoTrackScale(TFBXEditorBase* p) { return E(p).ui32TrackScale; }
+        private static unsafe uint TFBXEditorCore_GetVideoTrackScale(TFBXEditorBase* p) { return EngineOf(p).ui32TrackScale; }
 
         private static unsafe bool TFBXEditorCore_SetFrameEffect(TFBXEditorBase* p, uint ui32Frame, TMP4VideoFrameEffect effect)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             if (ui32Frame >= e.Frames.Count)
                 return false;
             e.Frames[(int)ui32Frame].Effect = effect;
             return true;
         }
 
-        private static unsafe void TFBXEditorCore_EnableMovieObjectsForPlayback(TFBXEditorBase* p, bool bEnable) { E(p).bObjectsForPlayback = bEnable; }
+        private static unsafe void TFBXEditorCore_EnableMovieObjectsForPlayback(TFBXEditorBase* p, bool bEnable) { EngineOf(p).bObjectsForPlayback = bEnable; }
 
         /// <summary>
         /// Movie overlays are drawn by the renderer, which this stand-in does not have: there are none.
@@ -646,7 +646,7 @@ namespace FBXPlayerCore
 
         private static unsafe void TFBXEditorCore_ClearMovieOverlays(TFBXEditorBase* p) { }
 
-        private static unsafe void TFBXEditorCore_SetAudioMixQuality(TFBXEditorBase* p, bool bHigh) { E(p).bHighQualityMix = bHigh; }
+        private static unsafe void TFBXEditorCore_SetAudioMixQuality(TFBXEditorBase* p, bool bHigh) { EngineOf(p).bHighQualityMix = bHigh; }
 
         private static unsafe void CopyString(string s, char* pwcBuffer, int i32Size)
         {
@@ -658,13 +658,13 @@ namespace FBXPlayerCore
 
         private static unsafe void TFBXEditorCore_GetFileName(TFBXEditorBase* p, char* pwcBuffer, int i32Size)
         {
-            TFBXEditorEngine e = E(p);
+            TFBXEditorEngine e = EngineOf(p);
             CopyString(e.Sources.Count > 0 ? e.Sources[0] : "", pwcBuffer, i32Size);
         }
 
         private static unsafe void TFBXEditorCore_GetTempFolder(TFBXEditorBase* p, char* pwcBuffer, int i32Size)
         {
-            CopyString(E(p).strTempFolder, pwcBuffer, i32Size);
+            CopyString(EngineOf(p).strTempFolder, pwcBuffer, i32Size);
         }
     }
 }
