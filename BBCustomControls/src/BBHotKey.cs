@@ -126,17 +126,14 @@ namespace BBCustomControls
 
         private bool IsModifierKey(int vkey)
         {
-            bool b = false;
-            if (vkey == KeyInterop.VirtualKeyFromKey(Key.LeftShift) ||
+            return vkey == KeyInterop.VirtualKeyFromKey(Key.LeftShift) ||
              vkey == KeyInterop.VirtualKeyFromKey(Key.RightShift) ||
              vkey == KeyInterop.VirtualKeyFromKey(Key.LeftCtrl) ||
              vkey == KeyInterop.VirtualKeyFromKey(Key.RightCtrl) ||
              vkey == KeyInterop.VirtualKeyFromKey(Key.LeftAlt) ||
              vkey == KeyInterop.VirtualKeyFromKey(Key.RightAlt) ||
              vkey == KeyInterop.VirtualKeyFromKey(Key.LWin) ||
-             vkey == KeyInterop.VirtualKeyFromKey(Key.RWin))
-                b = true;
-            return b;
+             vkey == KeyInterop.VirtualKeyFromKey(Key.RWin);
         }
         /// <summary>
         /// Builds the gesture from a virtual key plus the modifiers held right now. A modifier

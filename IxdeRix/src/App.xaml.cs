@@ -540,7 +540,7 @@ namespace IxdeRix
                 BBLog.Error(MethodBase.GetCurrentMethod(), "Exception stack: {0}", ex.StackTrace.ToString());
                 if (ex.InnerException != null)
                 {
-                    BBLog.Error(MethodBase.GetCurrentMethod(), "Exception original: {0}", ex.InnerException.Message.ToString());
+                    BBLog.Error(MethodBase.GetCurrentMethod(), "Exception original: {0}", ex.InnerException.Message);
                     BBLog.Error(MethodBase.GetCurrentMethod(), "Exception original stack: {0}", ex.InnerException.StackTrace.ToString());
                 }
                 BBLog.Notify(BBLogNotify.Exception);

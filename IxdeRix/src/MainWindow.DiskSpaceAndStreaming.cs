@@ -148,7 +148,7 @@ namespace IxdeRix{
     /// Adaptive bitrate is refused only for the x264 encoder with encoder type 5; any other encoder
     /// or type allows it.
     /// </summary>
-    private bool IsStreamBitrateAdaptiveAllowed => app.settings.VideoEncoder != BBVideoEncoder.FBv5 || app.settings.i32FBv6EncoderType != 5;
+    private bool IsStreamBitrateAdaptiveAllowed => app.settings.VideoEncoder != BBVideoEncoder.FBv5 || app.settings.i32FBv6EncoderType != (int)TFBv6VideoEncoderTypeCore.x264Encoder;
     private void UpdateStreamBitrateControls(){
       BBLog.Info(MethodInfo.GetCurrentMethod(), "Enter");
       rbStreamBitrateAdaptive.IsEnabled = IsStreamBitrateAdaptiveAllowed;

@@ -115,7 +115,7 @@ namespace IxdeRix
                 if (ok)
                 {
                     app.settings.VideoEncoder = BBVideoEncoder.H264EncoderMFT;
-                    app.settings.i32FBv6EncoderType = 5;
+                    app.settings.i32FBv6EncoderType = (int)TFBv6VideoEncoderTypeCore.x264Encoder;
                     app.settings.sFBv6EncoderName = "";
                     SetupVideo();
                 }
@@ -778,7 +778,7 @@ namespace IxdeRix
         private void slider_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             var slider = sender as Slider;
-            var val = Math.Round((double)((e.GetPosition(slider).X - 5) / (slider.ActualWidth-10) * slider.Maximum));
+            var val = Math.Round((e.GetPosition(slider).X - 5) / (slider.ActualWidth-10) * slider.Maximum);
             slider.Value = Math.Max(0, Math.Min(val, slider.Maximum));
         }
 

@@ -79,7 +79,7 @@ namespace PelnoRo
             _result.Format = rbPNG.IsChecked == true ? VideoEditorExportScreenshotFormat.PNG : VideoEditorExportScreenshotFormat.JPEG;
             // Slider snaps to whole steps 0..100, so Quality is 0.0..1.0 in 0.01 steps; it is set
             // for PNG as well.
-            _result.Quality = (double)slQuality.Value / 100.0;
+            _result.Quality = slQuality.Value / 100.0;
 
             BBLog.Info(MethodInfo.GetCurrentMethod(), "Exit");
 

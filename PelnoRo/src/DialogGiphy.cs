@@ -28,12 +28,11 @@ namespace PelnoRo
 
             AllowsTransparency = true;
 
-            // 1246 = 7 tiles across × (170 width + 8 margin), and 489 = 3 rows × (155 height + 8
-            // margin), so one 21-tile page fits the panel exactly.
-            pnlGIFs.Width = 1246;
-            pnlGIFs.Height = 489;
-            pnlStickers.Width = 1246;
-            pnlStickers.Height = 489;
+            // Each tile takes its size plus the margin, so one page of tiles fits the panel exactly.
+            pnlGIFs.Width = ImagesPerH * (ImageWidth + ImageMargin);
+            pnlGIFs.Height = ImagesPerV * (ImageHeight + ImageMargin);
+            pnlStickers.Width = ImagesPerH * (ImageWidth + ImageMargin);
+            pnlStickers.Height = ImagesPerV * (ImageHeight + ImageMargin);
 
             // center it on the main window
             Owner = Application.Current.MainWindow;
@@ -153,10 +152,9 @@ namespace PelnoRo
         const int ImagesPerV = 3;
         const int ImagesPerH = 7;
         /// <summary>
-        /// This must stay ImagesPerV × ImagesPerH (3 × 7). It is also the offset step for Prev and
-        /// Next.
+        /// Tiles on one page. It is also the offset step for Prev and Next.
         /// </summary>
-        const int ImagesPerPage = 21;
+        const int ImagesPerPage = ImagesPerV * ImagesPerH;
         const double ImageWidth = 170;
         const double ImageHeight = 155;
         const double ImageMargin = 8;
@@ -213,7 +211,7 @@ namespace PelnoRo
                     break;
                 case SearchKind.Prev:
                     // The offset is clamped at 0, so Prev from offset 10 asks for 0, not -11.
-                    offsets[index] = Math.Max((Int64)0, offsets[index] - ImagesPerPage);
+                    offsets[index] = Math.Max(0, offsets[index] - ImagesPerPage);
                     break;
                 case SearchKind.Clear:
                     offsets[index] = 0;

@@ -80,7 +80,7 @@ namespace PrideVex
                         // Kept open outside the using blocks because the content streams it during
                         // PostAsync; it is disposed after the try/catch.
                         fileStream = File.OpenRead(attachment);
-                        ProgressStreamContent content = new ProgressStreamContent(fileStream, 4096);
+                        ProgressStreamContent content = new ProgressStreamContent(fileStream);
                         content.ProgressChanged += (current, total) =>
                         {
                             // Integer percentage, for example 2048 of 8192 bytes gives 25. A
