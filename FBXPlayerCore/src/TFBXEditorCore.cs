@@ -913,7 +913,7 @@ namespace FBXPlayerCore
 
             IntPtr pImage = bitmapWriteableTemporary.BackBuffer;
 
-            UInt32 ui32BackBufferSize = TFBXEditorCore_GetHeight(pFBXEditorBase);
+            UInt32 ui32BackBufferSize = (UInt32)bitmapWriteableTemporary.BackBufferStride * ui32Height;
 
             TFBXEditorCore_GetCurrentFrame(pFBXEditorBase, (byte*)pImage.ToPointer(), ui32BackBufferSize, (UInt32)bitmapWriteableTemporary.BackBufferStride, bIncludeMovieObjects);
 
